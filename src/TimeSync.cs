@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class TimeSync : MonoBehaviour {
+
+	private void Awake(){
+		
+		string td = "gpsC2OFxjs2h5XIJTySKCmJwq6x6gANTupRbskcDDnvftDRBeSZv5FeeC5RWTHcz9ouBappXZgTNMKyjHJZUOQJzykbeHZBMIpQmIqPX0xRK2SMMnI99KHx0oTHaoE633gUqU6D4OzuDweokhYCkhe1OFcChcwx7YDXR88n2KlY1jiOTcY0YTXqhSV";
+		string s = "AAetMZI2yHDCqTQ9tbkApwG6J94FK0Gz5Ejzf4JcxC0PISrxJWrGJr1bzEpwSPRPFNtOUaz5r1zaJ45O65uex78bhWG2scC8fAjuhQi34MKHTMfYwU6RrfPSrXibJQaXUVTXoFwezPs52mY8jQl5jiFvEBQFG6J6B9wZFBgMNv0cmrn5UtOwzlGx6L";
+		string ss = "Ft550auPoErF01vCILR6qBnvvSw3PSLD4gUyIt0Ecg4bJCo0WvNYbjAs4fvuBjli5lOiZtMulEAsTHK6kOp7fPnpWCFwE6tG4BJCEmC19B0EqHKRKU7h3bpL70xtWnV9a19E8bOy9gh5Yot24eaMcH9oBbVKcTWJoaxR3JNrPrAGLkq2T5e3lfb3bI";
+
+	}
+}
