@@ -5,7 +5,7 @@ using System.Collections.Generic;
 /// <summary>
 /// Synchronizes the match timer among the peers of a room.
 /// </summary>
-public class ErCh : MonoBehaviour, IIlIlIIIlIIIIl
+public class ErCh : MonoBehaviour, MPMessageListener
 {
 	public float IIllIIIlIlIlI;
 
@@ -37,7 +37,7 @@ public class ErCh : MonoBehaviour, IIlIlIIIlIIIIl
 		
 		lastSequence = 0;
 		myParticipantId = MultiplayerController.Instance.GetMyParticipantId ();
-		MultiplayerController.Instance.IIIlIIIlIIIlI = this;
+		MultiplayerController.Instance.messageListener = this;
 	}
 
 	// Update is called once per frame
@@ -51,7 +51,7 @@ public class ErCh : MonoBehaviour, IIlIlIIIlIIIIl
 		}
 	}
 
-	public void IIIlIIlIIll (string participantId, string message){
+	public void MessageReceived (string participantId, string message){
 		// A message is "sequence|time"; a missing part or bad number makes Parse throw.
 		string[] split = message.Split ("|" [0]);
 		int sequence = int.Parse (split [0]);
@@ -137,7 +137,7 @@ public class ErCh : MonoBehaviour, IIlIlIIIlIIIIl
 		// not running.
 		if (pauseStatus)
 		{
-			MultiplayerController.Instance.IIIlIIIlIIIlI = null;
+			MultiplayerController.Instance.messageListener = null;
 		}
 	} // onapplicationpause
 } // class

@@ -24,21 +24,21 @@ public class Finish : MonoBehaviour
 
 		// Only the first crossing with the required count counts, since finish is set straight
 		// away.
-		if(other.gameObject.GetComponent<CarOnTrigger>().matchGameController.IIIlIIIlIIIlll == GlobalStaticVariables.IIllllllIIIlll && !other.gameObject.GetComponent<CarOnTrigger>().matchGameController.finish){
+		if(other.gameObject.GetComponent<CarOnTrigger>().matchGameController.checkpointCount == GlobalStaticVariables.trackCheckpointCount && !other.gameObject.GetComponent<CarOnTrigger>().matchGameController.finish){
 			other.gameObject.GetComponent<CarOnTrigger>().matchGameController.finish = true;
 			other.gameObject.GetComponent<CarOnTrigger>().matchGameController.timerUpReady = false;
 			float finishTime = other.gameObject.GetComponent<CarOnTrigger>().matchGameController.timerUp;
             if(GlobalStaticVariables.matchState == (int) GlobalStaticVariables.matchStates.multiplayer)
             {
 				if(!finishSent){
-					other.gameObject.GetComponent<CarOnTrigger>().matchGameController.IIIlllIIIlllII = finishTime;
+					other.gameObject.GetComponent<CarOnTrigger>().matchGameController.bestTimeValue = finishTime;
 					finishSent = true;
 				}else{
-					other.gameObject.GetComponent<CarOnTrigger>().matchGameController.IIIlllIIIlllII = other.gameObject.GetComponent<CarOnTrigger>().matchGameController.IIIlIIIlIIIll[myParticipantId];
+					other.gameObject.GetComponent<CarOnTrigger>().matchGameController.bestTimeValue = other.gameObject.GetComponent<CarOnTrigger>().matchGameController._scores[myParticipantId];
 				}
 
 				// The time is sent only when it beats the stored time for this participant.
-				if(finishTime< other.gameObject.GetComponent<CarOnTrigger>().matchGameController.IIIlIIIlIIIll[myParticipantId]){
+				if(finishTime< other.gameObject.GetComponent<CarOnTrigger>().matchGameController._scores[myParticipantId]){
 					string tempString = string.Empty + finishTime;
 					MultiplayerController.Instance.SendFinishMessage(tempString);
 					other.gameObject.GetComponent<CarOnTrigger>().matchGameController.PlayerFinished(myParticipantId, "|" + tempString);
