@@ -401,6 +401,8 @@ public class MatchGameController : MonoBehaviour, MPUpdateListener
                 tpiAr += 4;
             }
         }
+
+        GlobalStaticVariables.trackCheckpointCount = Array.FindAll(instantiatedTrackPieces.GetComponentsInChildren<Collider>(), c => c.isTrigger && c.CompareTag("Checkpoint")).Length;
     }
 
     void Parent(GameObject parentOb, GameObject childOb)
