@@ -32,7 +32,7 @@ public static class Commands
 			case "scene": Scene(w); break;
 			case "click": Click(w[1], w.Length > 2 ? rest.Substring(w[1].Length).Trim() : null, print); break;
 			case "set": Set(Find(w[1]), float.Parse(w[2], CultureInfo.InvariantCulture)); break;
-			case "type": Type(Find(w[1]).GetComponent<InputField>(), w.Length > 2 ? rest.Substring(w[1].Length).Trim() : string.Empty); break;
+			case "type": Type(Find(w[1]).GetComponent<InputField>(), w.Length > 2 ? line.Substring(line.IndexOf(w[1]) + w[1].Length + 1) : string.Empty); break;
 			case "touch": Touch(Find(w[1]), w[2], new Vector2(F(w[3]), F(w[4])), w.Length > 5 ? int.Parse(w[5]) : 0); break;
 			case "mouse": Mouse(w[1], new Vector2(F(w[2]), F(w[3]))); break;
 			case "place": Place(w[1], w.Length > 2 ? int.Parse(w[2]) : 1); break;
@@ -174,9 +174,11 @@ public static class Commands
 
 	static string Texts()
 	{
-		return string.Join("\n", Driver.sceneObjects.Where(go => go != null && go.activeInHierarchy)
-			.SelectMany(go => go.GetComponents<Text>()).Where(t => !string.IsNullOrEmpty(t.text))
-			.Select(t => t.gameObject.name + ": " + t.text));
+		IEnumerable<GameObject> active = Driver.sceneObjects.Where(go => go != null && go.activeInHierarchy);
+		return string.Join("\n", active.SelectMany(go => go.GetComponents<Text>()).Where(t => !string.IsNullOrEmpty(t.text))
+			.Select(t => t.gameObject.name + ": " + t.text)
+			.Concat(active.SelectMany(go => go.GetComponents<InputField>()).Select(f => f.gameObject.name + ": " + f.text))
+			.Concat(active.Where(go => go.name.EndsWith("(Clone)") && go.GetComponent<MonoBehaviour>() != null).Select(go => "open: " + go.name)));
 	}
 
 	static string Fields(GameObject go)
@@ -190,6 +192,7 @@ public static class Commands
 				object v = f.GetValue(c);
 				if (v is string || v is ValueType) lines.Add("    " + f.Name + " = " + v);
 			}
+			if (c is Renderer r) lines.Add("    colors = " + string.Join(", ", r.sharedMaterials.Select(m => m.color)));
 			foreach (string p in new[] { "text", "value", "isOn", "velocity", "isKinematic", "color" })
 			{
 				PropertyInfo pi = c.GetType().GetProperty(p);

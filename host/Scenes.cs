@@ -270,6 +270,15 @@ public static class Scenes
 		}
 
 		Build.Fill(c, canvas);
+		foreach (Text t in new[] { c.finishedRankScreenCenter, c.finishedRankTimeScrCen, c.finishedRankTimeDifferenceScrCen })
+		{
+			t.transform.SetParent(c.finishedRankScreenCenterObj.transform, false);
+		}
+		c.scoreRankingsTitleText.transform.SetParent(c.scoreRankingsParent.transform, false);
+		c.actualRankText.transform.SetParent(c.actualRankObj.transform, false);
+		c.maxRankText.transform.SetParent(c.actualRankObj.transform, false);
+		c.timerDownText.transform.SetParent(c.timerDownObj.transform, false);
+		c.timerUpText.transform.SetParent(c.timerUpObj.transform, false);
 		foreach (GameObject hidden in new[] { c.pauseButton, c.buttonBackEditor, c.buttonSettingsEditor, c.buttonSettingsSoloPlay,
 			c.buttonGoToSoloPlayMapSelect, c.finishedRankScreenCenterObj, c.canvasTouchBlockerScreen, c.scoreRankingsParent })
 		{
