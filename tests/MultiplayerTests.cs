@@ -135,4 +135,18 @@ public class MultiplayerTests : GameTest
 		Assert.Equal(peerAnswers, GlobalStaticVariables.exchangeDatas.ContainsKey(p.Id));
 		Assert.Equal(peerAnswers, p.Got.Contains("C#" + p.Id));
 	}
+
+	[Fact]
+	public void Exchange_NoOneAnswers_ConnectionFailedThenHome()
+	{
+		Run("scene MultiplayerAutoMatch", "click ButtonLaunch");
+		Peer p = NewPeer();
+		p.Echo = false;
+		p.Client.CreateQuickGame(1, 1, p);
+		Until(() => p.Connected && Driver.sceneName == Scenes.ExchangeData);
+		Until(() => Find<InfoBox>() != null, 20f);
+		Assert.Equal("Connection failed", Find<InfoBox>().textObject.text);
+		Run("click ButtonOk");
+		Assert.Equal("Home", Driver.sceneName);
+	}
 }

@@ -51,6 +51,8 @@ public class RaceTests : GameTest
 		Assert.Equal("1 Bob 0:50.00", rows[0]);
 		Assert.Matches(@"^2 (Ann|Cid) \?\?\?$", rows[1]);
 		Assert.Matches(@"^3 (Ann|Cid) \?\?\?$", rows[2]);
+		Run("wait 18");
+		Assert.Equal("MapSelect", Driver.sceneName);
 	}
 
 	[Theory]
@@ -187,5 +189,24 @@ public class RaceTests : GameTest
 		Run(touches.Split('|', System.StringSplitOptions.RemoveEmptyEntries));
 		Run("wait 0.5");
 		Assert.Equal(value, CrossPlatformInputManager.GetAxis(axis), 3);
+	}
+
+	[Fact]
+	public void GiveUp_BackToStartWithCountdown()
+	{
+		MatchGameController c = Drive("solo");
+		Run("wait 4.5", "place Checkpoint", "wait 0.1", "click ButtonGiveUp");
+		Near(new Vector3(0, 1, 0), c.playerCar.transform.position);
+		Assert.Equal(0, c.checkpointCount);
+		Assert.True(c.countdownObject.activeSelf);
+		Assert.True(c.playerCar.GetComponent<CarUserControl>().stopCar);
+	}
+
+	[Fact]
+	public void AppPause_InRace_LeavesHome()
+	{
+		Race("pA|Bob");
+		Run("pause");
+		Assert.Equal("Home", Driver.sceneName);
 	}
 }

@@ -74,4 +74,14 @@ public class ScreenTests : GameTest
 		Assert.Contains("ad: interstitial shown", Reports);
 		Assert.Equal("Player", Driver.sceneName);
 	}
+
+	[Fact]
+	public void SwatchDrag_PaintsChosenSide()
+	{
+		PlayerPrefs.SetString("vehicle", "car");
+		Run("scene Paint", "click ActiveToggle Side2", "mouse down 600 300", "mouse hold 700 400", "mouse up 700 400");
+		Color32 c = ((Texture2D)Obj("Quad_Texture").GetComponent<Renderer>().sharedMaterial.mainTexture).GetPixel(188, 168);
+		Assert.Equal(c.r + "," + c.g + "," + c.b, PlayerPrefs.GetString("CarColorMiddle"));
+		Assert.Equal((Color)c, Obj("CarBody").GetComponent<Renderer>().materials[0].color);
+	}
 }
