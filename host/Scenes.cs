@@ -68,7 +68,7 @@ public static class Scenes
 		return canvas;
 	}
 
-	static T Controller<T>(GameObject canvas) where T : MonoBehaviour
+	static T Controller<T>() where T : MonoBehaviour
 	{
 		GameObject go = new GameObject(typeof(T).Name);
 		return go.AddComponent<T>();
@@ -77,7 +77,7 @@ public static class Scenes
 	static void MultiplayerStart()
 	{
 		GameObject canvas = Canvas();
-		MStartGameController c = Controller<MStartGameController>(canvas);
+		MStartGameController c = Controller<MStartGameController>();
 		c.instantiateParent = canvas;
 		c.infoBoxPrefab = Build.Prefab<InfoBox>("InfoBox");
 		c.invitationPrefab = Build.Prefab<InvitationBox>("InvitationBox");
@@ -87,7 +87,7 @@ public static class Scenes
 	static void MultiplayerAutoMatch()
 	{
 		GameObject canvas = Canvas();
-		MAutoMatchGameController c = Controller<MAutoMatchGameController>(canvas);
+		MAutoMatchGameController c = Controller<MAutoMatchGameController>();
 		c.instantiateParent = canvas;
 		c.infoBoxPrefab = Build.Prefab<InfoBox>("InfoBox");
 		c.invitationPrefab = Build.Prefab<InvitationBox>("InvitationBox");
@@ -106,7 +106,7 @@ public static class Scenes
 	static void MultiplayerExchangeData()
 	{
 		GameObject canvas = Canvas();
-		MExchangeDataController c = Controller<MExchangeDataController>(canvas);
+		MExchangeDataController c = Controller<MExchangeDataController>();
 		c.instantiateParent = canvas;
 		c.infoBoxPrefab = Build.Prefab<InfoBox>("InfoBox");
 		c.maxSendExchangeDataCount = 5;
@@ -117,7 +117,7 @@ public static class Scenes
 	static void MapSelect()
 	{
 		GameObject canvas = Canvas();
-		MSelectGameController c = Controller<MSelectGameController>(canvas);
+		MSelectGameController c = Controller<MSelectGameController>();
 		c.instantiatedCanvasPrefabs = canvas;
 		c.confirmationBoxPrefab = Build.Prefab<ConfirmationBox>("ConfirmationBox");
 		c.mapSelectPrefab = Build.Prefab<MSelectPrefabController>("MapItem");
@@ -132,7 +132,7 @@ public static class Scenes
 	static void Player()
 	{
 		GameObject canvas = Canvas();
-		PlayerGameController c = Controller<PlayerGameController>(canvas);
+		PlayerGameController c = Controller<PlayerGameController>();
 		c.instantiateParent = canvas;
 		c.invitationPrefab = Build.Prefab<InvitationBox>("InvitationBox");
 		c.car = Build.Obj("Car");
@@ -145,7 +145,7 @@ public static class Scenes
 	static void Paint()
 	{
 		GameObject canvas = Canvas();
-		PaintGameController c = Controller<PaintGameController>(canvas);
+		PaintGameController c = Controller<PaintGameController>();
 		c.instantiateParent = canvas;
 		c.invitationPrefab = Build.Prefab<InvitationBox>("InvitationBox");
 
@@ -188,12 +188,12 @@ public static class Scenes
 	static void PleaseWait()
 	{
 		GameObject canvas = Canvas();
-		Build.Fill(Controller<PleaseWaitController>(canvas), canvas);
+		Build.Fill(Controller<PleaseWaitController>(), canvas);
 	}
 
 	static void Quit()
 	{
-		QuitGameController c = Controller<QuitGameController>(null);
+		QuitGameController c = Controller<QuitGameController>();
 		c.trLogo = Build.Obj("Logo");
 		c.trLogo.AddComponent<SpriteRenderer>();
 		c.trLogo.transform.localScale = new Vector3(0.5f, 0.5f, 1f);
@@ -203,7 +203,7 @@ public static class Scenes
 	static void Match()
 	{
 		GameObject canvas = Canvas();
-		MatchGameController c = Controller<MatchGameController>(canvas);
+		MatchGameController c = Controller<MatchGameController>();
 		c.instantiatedCanvasPrefabs = canvas;
 		c.confirmationBoxPrefab = Build.Prefab<ConfirmationBox>("ConfirmationBox");
 		c.pauseMenuPrefab = Build.Prefab<Pause>("PauseMenu");
