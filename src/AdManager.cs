@@ -33,12 +33,7 @@ public class AdManager : MonoBehaviour {
 	private float lastInterstitialTime;
 
 	void Awake() {
-		if (Instance != null && Instance != this) {
-			Destroy(gameObject);
-			return;
-		}
 		Instance = this;
-		DontDestroyOnLoad(gameObject);
 
 		// Created hidden so that a scene's Awake decides whether it shows.
 		bannerView = new BannerView(bannerAdUnitId, AdSize.SmartBanner, AdPosition.Bottom);

@@ -14,9 +14,6 @@ public class ControlSelect : MonoBehaviour {
 	}
 
 	public void SelectControl(int index) {
-		if (!ValidLayout(index)) {
-			return;
-		}
 		if (SoundManager.instance != null) {
 			SoundManager.instance.Play("click");
 		}
@@ -32,15 +29,6 @@ public class ControlSelect : MonoBehaviour {
 			backParentObject.SendMessage("ControlSelectBox");
 		}
 		Destroy(gameObject);
-	}
-
-	/// <summary>
-	/// An index outside the race's control layouts is refused, since the race switches on the
-	/// layout at that index.
-	/// </summary>
-	bool ValidLayout(int index) {
-		MatchGameController match = backParentObject != null ? backParentObject.GetComponent<MatchGameController>() : null;
-		return index >= 0 && (match == null || index < match.controlObjects.Length);
 	}
 
 	void ShowControl() {

@@ -15,38 +15,23 @@ public class Pause : MonoBehaviour {
 	public Toggle toggleOpponentsLow;
 	public Text textControl;
 
-	/// <summary>
-	/// Set while the controls are being set from the saved values, so their change events are not
-	/// taken for the player's.
-	/// </summary>
-	private bool showingValues;
-
 	void Awake() {
 		ShowValues();
 	}
 
 	public void SoundOnOff(bool on) {
-		if (showingValues) {
-			return;
-		}
 		PlayerPrefs.SetString("SoundOnOff", on ? "On" : "Off");
 		Send("AudioListenerOnOff", on);
 		ShowValues();
 	}
 
 	public void SoundVolume(float v) {
-		if (showingValues) {
-			return;
-		}
 		PlayerPrefs.SetFloat("SoundVolume", v);
 		Send("AudioListenerVolume", v);
 		ShowValues();
 	}
 
 	public void DrawDistance(float d) {
-		if (showingValues) {
-			return;
-		}
 		PlayerPrefs.SetFloat("DrawDistance", d);
 		ShowValues();
 	}
@@ -55,17 +40,11 @@ public class Pause : MonoBehaviour {
 	/// "low" or "full"; anything else counts as full, as the race reads it.
 	/// </summary>
 	public void OpponentsDisplay(string lowOrFull) {
-		if (showingValues) {
-			return;
-		}
 		PlayerPrefs.SetString("OpponentsDisplay", lowOrFull == "low" ? "low" : "full");
 		ShowValues();
 	}
 
 	public void ControlLayout(int index) {
-		if (showingValues || !ValidLayout(index)) {
-			return;
-		}
 		PlayerPrefs.SetInt("ControlUI", index);
 		ShowValues();
 	}
@@ -87,19 +66,9 @@ public class Pause : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// An index outside the race's control layouts is refused, since the race switches on the
-	/// layout at that index.
-	/// </summary>
-	bool ValidLayout(int index) {
-		MatchGameController match = backParentObject != null ? backParentObject.GetComponent<MatchGameController>() : null;
-		return index >= 0 && (match == null || index < match.controlObjects.Length);
-	}
-
-	/// <summary>
 	/// Sets the controls from the saved values; with nothing saved they show the race's defaults.
 	/// </summary>
 	void ShowValues() {
-		showingValues = true;
 		if (toggleSound != null) {
 			toggleSound.isOn = !PlayerPrefs.HasKey("SoundOnOff") || PlayerPrefs.GetString("SoundOnOff") == "On";
 		}
@@ -116,6 +85,5 @@ public class Pause : MonoBehaviour {
 			int index = PlayerPrefs.HasKey("ControlUI") ? PlayerPrefs.GetInt("ControlUI") : 1;
 			textControl.text = TextManager.GetText("Control") + " : " + index;
 		}
-		showingValues = false;
 	}
 }

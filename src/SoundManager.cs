@@ -12,25 +12,13 @@ public class SoundManager : MonoBehaviour {
 	public AudioClip[] clips;
 
 	void Awake() {
-		if (instance != null && instance != this) {
-			Destroy(gameObject);
-			return;
-		}
 		instance = this;
-		DontDestroyOnLoad(gameObject);
-
-		if (audioSource == null) {
-			audioSource = GetComponent<AudioSource>();
-		}
 	}
 
 	/// <summary>
 	/// Plays the clip of that name over any sound already playing; an unknown name plays nothing.
 	/// </summary>
 	public void Play(string name) {
-		if (audioSource == null || clips == null) {
-			return;
-		}
 		for (int i = 0; i < clips.Length; i++) {
 			if (clips[i] != null && clips[i].name == name) {
 				audioSource.PlayOneShot(clips[i]);

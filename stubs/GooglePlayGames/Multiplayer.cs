@@ -19,8 +19,6 @@ namespace GooglePlayGames.BasicApi.Multiplayer
 
         public string ParticipantId { get { return participantId; } }
 
-        public string DisplayName { get { return participantId; } }
-
         public int CompareTo(Participant other)
         {
             return other == null ? 1 : string.CompareOrdinal(participantId, other.participantId);

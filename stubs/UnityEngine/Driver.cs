@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -517,10 +516,10 @@ namespace UnityEngine
         static void CopyFields(Component src, Component dst, Dictionary<object, object> map)
         {
             for (Type t = src.GetType(); t != null && t != typeof(Component); t = t.BaseType)
-                CopyDeclaredFields(t, src, dst, map, 0, IsEngineType(t));
+                CopyDeclaredFields(t, src, dst, map, IsEngineType(t));
         }
 
-        static void CopyDeclaredFields(Type t, object src, object dst, Dictionary<object, object> map, int depth, bool engine)
+        static void CopyDeclaredFields(Type t, object src, object dst, Dictionary<object, object> map, bool engine)
         {
             foreach (FieldInfo f in t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
             {
@@ -531,7 +530,7 @@ namespace UnityEngine
                     if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) continue;
                     if (!IsSerializableType(f.FieldType)) continue;
                 }
-                f.SetValue(dst, CopyValue(f.GetValue(src), map, depth));
+                f.SetValue(dst, CopyValue(f.GetValue(src), map));
             }
         }
 
@@ -541,19 +540,10 @@ namespace UnityEngine
             if (typeof(Object).IsAssignableFrom(t) || typeof(UnityEventBase).IsAssignableFrom(t)) return true;
             if (t.IsArray) return t.GetArrayRank() == 1 && IsSerializableType(t.GetElementType());
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return IsSerializableType(t.GetGenericArguments()[0]);
-            if (t.IsValueType && IsEngineType(t)) return true;
-            return IsUserSerializable(t);
+            return t.IsValueType && IsEngineType(t);
         }
 
-        static bool IsUserSerializable(Type t)
-        {
-            if ((t.Attributes & TypeAttributes.Serializable) == 0 || t.IsAbstract || t.IsInterface || t.IsGenericTypeDefinition) return false;
-            if (typeof(Delegate).IsAssignableFrom(t)) return false;
-            string ns = t.Namespace ?? "";
-            return ns != "System" && !ns.StartsWith("System.", StringComparison.Ordinal) && !ns.StartsWith("Microsoft", StringComparison.Ordinal);
-        }
-
-        static object CopyValue(object v, Dictionary<object, object> map, int depth)
+        static object CopyValue(object v, Dictionary<object, object> map)
         {
             if (v == null) return null;
             object mapped;
@@ -565,42 +555,19 @@ namespace UnityEngine
                 Array a = (Array)v;
                 if (a.Rank != 1) return a.Clone();
                 Array na = Array.CreateInstance(t.GetElementType(), a.Length);
-                for (int i = 0; i < a.Length; i++) na.SetValue(CopyValue(a.GetValue(i), map, depth), i);
+                for (int i = 0; i < a.Length; i++) na.SetValue(CopyValue(a.GetValue(i), map), i);
                 return na;
             }
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
             {
                 IList nl = (IList)Activator.CreateInstance(t);
-                foreach (object x in (IList)v) nl.Add(CopyValue(x, map, depth));
+                foreach (object x in (IList)v) nl.Add(CopyValue(x, map));
                 return nl;
             }
-            if (v is Delegate) return RemapDelegate((Delegate)v, map);
-            if (v is UnityEventBase) return ((UnityEventBase)v).CloneWith(d => RemapDelegate(d, map));
-            if (depth < 7 && IsUserSerializable(t))
-            {
-                object n;
-                try { n = Activator.CreateInstance(t, true); }
-                catch (Exception) { n = RuntimeHelpers.GetUninitializedObject(t); }
-                for (Type bt = t; bt != null && bt != typeof(object); bt = bt.BaseType)
-                    CopyDeclaredFields(bt, v, n, map, depth + 1, false);
-                return n;
-            }
+            // Listeners added at run time are not part of a copy, as in the engine.
+            if (v is Delegate) return null;
+            if (v is UnityEventBase) return Activator.CreateInstance(t);
             return v;
-        }
-
-        static Delegate RemapDelegate(Delegate d, Dictionary<object, object> map)
-        {
-            if (d == null) return null;
-            Delegate result = null;
-            foreach (Delegate part in d.GetInvocationList())
-            {
-                Delegate np = part;
-                object target;
-                if (part.Target is Object && map.TryGetValue(part.Target, out target))
-                    np = Delegate.CreateDelegate(part.GetType(), target, part.Method, false) ?? part;
-                result = Delegate.Combine(result, np);
-            }
-            return result;
         }
 
         // ---------------------------------------------------------------- messages

@@ -43,7 +43,6 @@ namespace UnityEngine
 
         public static void Destroy(Object obj) { Destroy(obj, 0f); }
         public static void Destroy(Object obj, float t) { if (!IsNull(obj)) Driver.ScheduleDestroy(obj, t); }
-        public static void DestroyImmediate(Object obj) { if (!IsNull(obj)) Driver.DestroyNow(obj); }
 
         public static void DontDestroyOnLoad(Object target)
         {
@@ -199,19 +198,6 @@ namespace UnityEngine
             }
             return null;
         }
-        public static GameObject FindWithTag(string tag)
-        {
-            foreach (GameObject go in Driver.LiveObjects())
-                if (go.activeInHierarchy && go.m_Tag == tag) return go;
-            return null;
-        }
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            List<GameObject> list = new List<GameObject>();
-            foreach (GameObject go in Driver.LiveObjects())
-                if (go.activeInHierarchy && go.m_Tag == tag) list.Add(go);
-            return list.ToArray();
-        }
     }
 
     public class Component : Object
@@ -276,7 +262,6 @@ namespace UnityEngine
         public Coroutine StartCoroutine(IEnumerator routine) { return Driver.StartCoroutine(this, routine); }
         public void StopCoroutine(Coroutine routine) { Driver.StopCoroutines(this, routine, null); }
         public void StopCoroutine(IEnumerator routine) { if (routine != null) Driver.StopCoroutines(this, null, routine); }
-        public void StopAllCoroutines() { Driver.StopCoroutines(this, null, null); }
 
         public static void print(object message) { Debug.Log(message); }
     }

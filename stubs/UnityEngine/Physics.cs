@@ -25,16 +25,6 @@ namespace UnityEngine
             }
         }
 
-        public Bounds bounds
-        {
-            get
-            {
-                Vector3 min, max;
-                if (!WorldBox(out min, out max)) { Vector3 p = transform.position; return new Bounds(p, Vector3.zero); }
-                return new Bounds((min + max) * 0.5f, max - min);
-            }
-        }
-
         /// World axis-aligned box; false for colliders that take no part in overlaps.
         internal virtual bool WorldBox(out Vector3 min, out Vector3 max) { min = max = Vector3.zero; return false; }
 
@@ -182,16 +172,6 @@ namespace UnityEngine
         public float steerAngle;
         public float radius = 0.5f;
 
-        public float rpm
-        {
-            get
-            {
-                Rigidbody rb = attachedRigidbody;
-                if (rb == null || radius <= 0f) return 0f;
-                float speed = Vector3.Dot(rb.velocity, transform.forward);
-                return speed / (2f * Mathf.PI * radius) * 60f;
-            }
-        }
     }
 
     public class Rigidbody : Component
@@ -200,17 +180,11 @@ namespace UnityEngine
         /// Radians per second, as in the engine.
         public Vector3 angularVelocity;
         public bool isKinematic;
-        public bool useGravity = true;
         public float mass = 1f;
         public float drag;
 
         public Vector3 position { get { return transform.position; } set { transform.position = value; } }
         public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
-        public void MovePosition(Vector3 position) { transform.position = position; }
-        public void AddForce(Vector3 force)
-        {
-            if (!isKinematic && mass > 0f) velocity += force / mass;
-        }
     }
 
     public static class Physics

@@ -43,28 +43,6 @@ namespace UnityEngine
             return new Ray(t.position + rot * (dir * nearClipPlane), rot * dir);
         }
 
-        public Vector3 WorldToScreenPoint(Vector3 position)
-        {
-            float w = Screen.width, h = Screen.height;
-            float aspect = h > 0 ? w / h : 1f;
-            Transform t = transform;
-            Vector3 local = Quaternion.Inverse(t.rotation) * (position - t.position);
-            float sx, sy;
-            if (orthographic)
-            {
-                sx = local.x / (orthographicSize * aspect);
-                sy = local.y / orthographicSize;
-            }
-            else
-            {
-                float tanHalf = (float)Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
-                float z = local.z == 0f ? 1e-6f : local.z;
-                sx = local.x / (z * tanHalf * aspect);
-                sy = local.y / (z * tanHalf);
-            }
-            return new Vector3((sx + 1f) * 0.5f * w, (sy + 1f) * 0.5f * h, local.z);
-        }
-
         internal bool InFront(Vector3 point)
         {
             Transform t = transform;
@@ -81,7 +59,6 @@ namespace UnityEngine
         [NonSerialized] HashSet<Material> m_Owned = new HashSet<Material>();
 
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-        public bool isVisible { get { return m_Visible; } }
 
         Material Own(int i)
         {
@@ -192,18 +169,6 @@ namespace UnityEngine
 
         public void SetPixel(int x, int y, Color color) { m_Pixels[Index(x, y)] = color; }
         public Color GetPixel(int x, int y) { return m_Pixels[Index(x, y)]; }
-        public Color[] GetPixels()
-        {
-            Color[] r = new Color[m_Pixels.Length];
-            for (int i = 0; i < r.Length; i++) r[i] = m_Pixels[i];
-            return r;
-        }
-        public void SetPixels(Color[] colors)
-        {
-            if (colors == null || colors.Length != m_Pixels.Length)
-                throw new ArgumentException("Array size must be at least width*height");
-            for (int i = 0; i < colors.Length; i++) m_Pixels[i] = colors[i];
-        }
         public void Apply(bool updateMipmaps = true, bool makeNoLongerReadable = false) { }
 
         /// The stand-in's screen is Screen.width x Screen.height filled with the main camera's background (black without one).
@@ -326,11 +291,8 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public float volume = 1f;
-        public bool mute;
-        public bool loop;
         [NonSerialized] bool m_Playing;
 
-        public bool isPlaying { get { return m_Playing; } }
         public void Play() { m_Playing = clip != null; }
         public void Stop() { m_Playing = false; }
         public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }

@@ -15,21 +15,14 @@ namespace UnityEngine
 
         public static float time { get { return s_Time; } }
         public static float deltaTime { get { return s_InFixed ? s_FixedDelta : s_Delta; } }
-        public static float fixedDeltaTime { get { return s_FixedDelta; } set { s_FixedDelta = value; } }
-        public static float unscaledTime { get { return s_UnscaledTime; } }
-        public static float unscaledDeltaTime { get { return s_UnscaledDelta; } }
-        public static float realtimeSinceStartup { get { return s_UnscaledTime; } }
         public static float timeScale { get { return s_TimeScale; } set { s_TimeScale = value < 0f ? 0f : value; } }
-        public static int frameCount { get { return s_Frame; } }
     }
 
     public static class Application
     {
         public static string persistentDataPath { get { return Driver.dataPath; } }
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-        public static bool isEditor { get { return false; } }
         public static void LoadLevel(string name) { Driver.s_PendingLoad = name; }
-        public static string loadedLevelName { get { return Driver.sceneName; } }
         public static void OpenURL(string url) { Driver.Report("url: " + url); }
         public static void Quit()
         {
@@ -44,7 +37,6 @@ namespace UnityEngine
     {
         public static int width { get; set; } = 1280;
         public static int height { get; set; } = 720;
-        public static float dpi { get { return 160f; } }
     }
 
     public class AudioListener : Behaviour
@@ -55,14 +47,12 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) { Driver.Report("log: " + message); }
-        public static void LogWarning(object message) { Driver.Report("log: " + message); }
         public static void LogError(object message) { Driver.Report("log: " + message); }
     }
 
     public static class Input
     {
         static HashSet<KeyCode> s_Queued = new HashSet<KeyCode>(), s_Down = new HashSet<KeyCode>();
-        static HashSet<KeyCode> s_Up = new HashSet<KeyCode>(), s_Last = new HashSet<KeyCode>();
         struct MouseEvent { public int kind; public Vector2 pos; } // 0 move, 1 down, 2 up
         static readonly List<MouseEvent> s_MouseQueue = new List<MouseEvent>();
         static bool s_Held, s_MouseDown, s_MouseUp;
@@ -74,8 +64,6 @@ namespace UnityEngine
         internal static void BeginFrame()
         {
             s_Down = s_Queued;
-            s_Up = s_Last;
-            s_Last = s_Queued;
             s_Queued = new HashSet<KeyCode>();
             bool button = false;
             int i = 0;
@@ -93,14 +81,13 @@ namespace UnityEngine
         internal static void EndFrame()
         {
             s_Down = new HashSet<KeyCode>();
-            s_Up = new HashSet<KeyCode>();
             s_MouseDown = false;
             s_MouseUp = false;
         }
 
         internal static void Clear()
         {
-            s_Queued.Clear(); s_Down = new HashSet<KeyCode>(); s_Up = new HashSet<KeyCode>(); s_Last = new HashSet<KeyCode>();
+            s_Queued.Clear(); s_Down = new HashSet<KeyCode>();
             s_MouseQueue.Clear();
             s_Held = s_MouseDown = s_MouseUp = false;
             s_MousePos = Vector3.zero;
@@ -108,13 +95,11 @@ namespace UnityEngine
 
         public static bool GetKeyDown(KeyCode key) { return s_Down.Contains(key); }
         public static bool GetKey(KeyCode key) { return s_Down.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return s_Up.Contains(key); }
         public static bool GetMouseButtonDown(int button) { return button == 0 && s_MouseDown; }
         public static bool GetMouseButton(int button) { return button == 0 && (s_Held || s_MouseDown); }
         public static bool GetMouseButtonUp(int button) { return button == 0 && s_MouseUp; }
         public static Vector3 mousePosition { get { return s_MousePos; } }
         public static float GetAxis(string axisName) { return 0f; }
-        public static int touchCount { get { return 0; } }
     }
 
     public static class PlayerPrefs
@@ -220,15 +205,5 @@ namespace UnityEngine
         }
 
         public static bool HasKey(string key) { return key != null && Values.ContainsKey(key); }
-        public static void DeleteKey(string key)
-        {
-            if (key != null && Values.Remove(key)) Write();
-        }
-        public static void DeleteAll()
-        {
-            Values.Clear();
-            Write();
-        }
-        public static void Save() { if (s_Values != null) Write(); }
     }
 }

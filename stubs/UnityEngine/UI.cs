@@ -12,17 +12,6 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         internal List<Delegate> m_Calls = new List<Delegate>();
-
-        public void RemoveAllListeners() { m_Calls.Clear(); }
-
-        /// A copy whose listeners went through remap (used when objects are instantiated).
-        internal UnityEventBase CloneWith(Func<Delegate, Delegate> remap)
-        {
-            UnityEventBase copy = (UnityEventBase)MemberwiseClone();
-            copy.m_Calls = new List<Delegate>();
-            foreach (Delegate d in m_Calls) copy.m_Calls.Add(remap(d));
-            return copy;
-        }
     }
 
     public class UnityEvent : UnityEventBase
@@ -74,8 +63,6 @@ namespace UnityEngine.EventSystems
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
         public int pointerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 pressPosition { get; set; }
-        public Vector2 delta { get; set; }
         public Camera pressEventCamera { get; set; }
     }
 
@@ -115,13 +102,11 @@ namespace UnityEngine.UI
     public class Text : Graphic
     {
         public string text = "";
-        public int fontSize = 14;
     }
 
     public class Image : Graphic
     {
         public Sprite sprite;
-        public float fillAmount = 1f;
     }
 
     public class RawImage : Graphic
@@ -138,13 +123,10 @@ namespace UnityEngine.UI
 
     public class Selectable : Behaviour
     {
-        public bool interactable = true;
     }
 
     public class Button : Selectable
     {
-        public class ButtonClickedEvent : UnityEvent { }
-        public ButtonClickedEvent onClick = new ButtonClickedEvent();
     }
 
     public class Slider : Selectable
@@ -252,12 +234,6 @@ namespace UnityEngine.UI
             foreach (Toggle t in Members()) if (t != toggle) t.isOn = false;
         }
 
-        public IEnumerable<Toggle> ActiveToggles()
-        {
-            List<Toggle> on = new List<Toggle>();
-            foreach (Toggle t in Members()) if (t.isOn) on.Add(t);
-            return on;
-        }
     }
 
     public class InputField : Selectable
@@ -270,13 +246,6 @@ namespace UnityEngine.UI
         public SubmitEvent onEndEdit = new SubmitEvent();
         public OnChangeEvent onValueChanged = new OnChangeEvent();
         string m_Text = "";
-        int m_CharacterLimit;
-
-        public int characterLimit
-        {
-            get { return m_CharacterLimit; }
-            set { m_CharacterLimit = Math.Max(0, value); text = m_Text; }
-        }
 
         public string text
         {
@@ -284,7 +253,6 @@ namespace UnityEngine.UI
             set
             {
                 string v = value ?? "";
-                if (m_CharacterLimit > 0 && v.Length > m_CharacterLimit) v = v.Substring(0, m_CharacterLimit);
                 if (v == m_Text) return;
                 m_Text = v;
                 onValueChanged.Invoke(m_Text);
