@@ -33,8 +33,7 @@ public class ControlJoystick : MonoBehaviour, IPointerDownHandler, IPointerUpHan
 	private bool firstStartPos = true;
 
 	void OnEnable(){
-		// Both flags decide which axes are looked up, but the code below updates both axes
-		// unconditionally, so both must resolve to an axis.
+		// Both flags decide which axes are looked up and updated.
 		useX = axesToUse == AxisOption.Both || axesToUse == AxisOption.OnlyHorizontal;
 		useY = axesToUse == AxisOption.Both || axesToUse == AxisOption.OnlyVertical;
 		if (useX)    // Check if it is used
@@ -51,8 +50,8 @@ public class ControlJoystick : MonoBehaviour, IPointerDownHandler, IPointerUpHan
 		}
 
 		// Update the reference axis value
-		horizontalVirtualAxis.Update(0f);
-		verticalVirtualAxis.Update(0f);
+		if (useX) horizontalVirtualAxis.Update(0f);
+		if (useY) verticalVirtualAxis.Update(0f);
 
 		if (firstStartPos) {
 			objFirstStartPos = joystick.GetComponent<RectTransform> ().localPosition;
@@ -74,10 +73,10 @@ public class ControlJoystick : MonoBehaviour, IPointerDownHandler, IPointerUpHan
 	void OnDisable(){
 		CancelInvoke ("HideImageObjectAfterStart");
 		// release the axis:
-		horizontalVirtualAxis.Update(0f);
-		verticalVirtualAxis.Update(0f);
-		horizontalVirtualAxis.Remove();
-		verticalVirtualAxis.Remove();
+		if (useX) horizontalVirtualAxis.Update(0f);
+		if (useY) verticalVirtualAxis.Update(0f);
+		if (useX) horizontalVirtualAxis.Remove();
+		if (useY) verticalVirtualAxis.Remove();
 		joystick.SetActive (false);
 	}
 		
@@ -96,9 +95,9 @@ public class ControlJoystick : MonoBehaviour, IPointerDownHandler, IPointerUpHan
 			direction.x = (direction.x / joystick.GetComponent<Image>().rectTransform.sizeDelta.x) ;
 			direction.y = (direction.y / joystick.GetComponent<Image>().rectTransform.sizeDelta.y);
 		
-			// After dividing by size the point is in rect units; the +1 and -1 offsets shift the
-			// origin, which suits a pivot at the top-left corner as placed in OnPointerEnter.
-			// Example: a point at the rect centre (0.5, -0.5) gives (0, 0).
+			// After dividing by size the point is in rect units; the +1 and -1 offsets undo the
+			// half-size shift of OnPointerEnter, so the point where the finger came down gives (0, 0).
+			// Example: that point, at (-0.5, 0.5) from the pivot, gives (0, 0).
 			inputVector = new Vector3(direction.x * 2 + 1, direction.y * 2 - 1, 0);
 		
 			// Clamps the input to the unit circle, so each axis stays within -1..1 and diagonals
@@ -107,8 +106,8 @@ public class ControlJoystick : MonoBehaviour, IPointerDownHandler, IPointerUpHan
 			// The knob moves at most a third of the background width, and both axes use the width.
 			joystickImg.rectTransform.anchoredPosition = new Vector3 (inputVector.x * (joystick.GetComponent<Image> ().rectTransform.sizeDelta.x / 3), inputVector.y * (joystick.GetComponent<Image> ().rectTransform.sizeDelta.x / 3),0f);
 				
-			horizontalVirtualAxis.Update(inputVector.x);
-			verticalVirtualAxis.Update(inputVector.y);
+			if (useX) horizontalVirtualAxis.Update(inputVector.x);
+			if (useY) verticalVirtualAxis.Update(inputVector.y);
 		}
 	}
 
@@ -119,7 +118,7 @@ public class ControlJoystick : MonoBehaviour, IPointerDownHandler, IPointerUpHan
 
 		startClickHor = data.position;
 		// Shifts by half the size, right and down, so the pad centre lands under the finger, given
-		// a top-left pivot.
+		// a bottom-right pivot.
 		joystick.GetComponent<RectTransform> ().localPosition = new Vector2((startClickHor.x - Screen.width/2) * canvasScaler.referenceResolution.x / Screen.width + joystick.GetComponent<Image>().rectTransform.sizeDelta.x/2, (startClickHor.y - Screen.height/2) * canvasScaler.referenceResolution.y / Screen.height - joystick.GetComponent<Image>().rectTransform.sizeDelta.y/2);
 		joystick.SetActive (true);
 	}
@@ -130,8 +129,8 @@ public class ControlJoystick : MonoBehaviour, IPointerDownHandler, IPointerUpHan
 			touched = false;
 			inputVector = Vector3.zero;
 			joystick.SetActive (false);
-			horizontalVirtualAxis.Update(0f);
-			verticalVirtualAxis.Update(0f);
+			if (useX) horizontalVirtualAxis.Update(0f);
+			if (useY) verticalVirtualAxis.Update(0f);
 			joystickImg.rectTransform.anchoredPosition =  Vector3.zero;
 		}
 	}
@@ -146,7 +145,7 @@ public class ControlJoystick : MonoBehaviour, IPointerDownHandler, IPointerUpHan
 	/// past zero.
 	/// </summary>
 	void Update(){
-		if (!touched) {
+		if (!touched && useX) {
 			if (horizontalVirtualAxis.GetValue != 0f) {
 				if (horizontalVirtualAxis.GetValue < 0f) {
 					inputVector.x =	horizontalVirtualAxis.GetValue + horStep * Time.deltaTime;

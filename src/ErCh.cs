@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
 
 
 /// <summary>
@@ -10,7 +11,7 @@ public class ErCh : MonoBehaviour, MPMessageListener
 	public float IIllIIIlIlIlI;
 
 	private float nextSyncTime;
-	private int lastSequence;
+	private Dictionary<string, int> lastSequence;
 
 	private Dictionary<string, float> peerTimers;
 	private string myParticipantId;
@@ -35,7 +36,7 @@ public class ErCh : MonoBehaviour, MPMessageListener
 			peerTimers[participantId] = llIIllllIIIl.timerDown;
 		}
 		
-		lastSequence = 0;
+		lastSequence = new Dictionary<string, int> ();
 		myParticipantId = MultiplayerController.Instance.GetMyParticipantId ();
 		MultiplayerController.Instance.messageListener = this;
 	}
@@ -56,15 +57,17 @@ public class ErCh : MonoBehaviour, MPMessageListener
 		string[] split = message.Split ("|" [0]);
 		int sequence = int.Parse (split [0]);
 
-		// abort this message if it's obsolete (out of order)
-		if (sequence <= this.lastSequence) {
+		// abort this message if it's obsolete (out of order for its sender)
+		int last;
+		this.lastSequence.TryGetValue (participantId, out last);
+		if (sequence <= last) {
 			return;
 		}
 
-		this.lastSequence = sequence;
+		this.lastSequence [participantId] = sequence;
 
 		// update his timer
-		float elapsed = float.Parse (split [1]);
+		float elapsed = float.Parse (split [1], CultureInfo.InvariantCulture);
 		this.peerTimers [participantId] = elapsed;
 
 		// find fastest peer amongst all peers
@@ -134,10 +137,14 @@ public class ErCh : MonoBehaviour, MPMessageListener
 	private void OnApplicationPause (bool pauseStatus)
 	{
 		// Unregisters while paused so incoming sync messages are not applied to a timer that is
-		// not running.
+		// not running, and registers again on resume.
 		if (pauseStatus)
 		{
 			MultiplayerController.Instance.messageListener = null;
+		}
+		else
+		{
+			MultiplayerController.Instance.messageListener = this;
 		}
 	} // onapplicationpause
 } // class

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 
 public class Finish : MonoBehaviour
@@ -39,7 +40,7 @@ public class Finish : MonoBehaviour
 
 				// The time is sent only when it beats the stored time for this participant.
 				if(finishTime< other.gameObject.GetComponent<CarOnTrigger>().matchGameController._scores[myParticipantId]){
-					string tempString = string.Empty + finishTime;
+					string tempString = finishTime.ToString(CultureInfo.InvariantCulture);
 					MultiplayerController.Instance.SendFinishMessage(tempString);
 					other.gameObject.GetComponent<CarOnTrigger>().matchGameController.PlayerFinished(myParticipantId, "|" + tempString);
 					finishSent = true;

@@ -320,10 +320,7 @@ public class MSelectGameController : MonoBehaviour, MPMapSelectListener
         // A value of 1 starts a vertical scrollbar at the top.
         scrollBar.GetComponent<Scrollbar>().value = 1f;
 
-        if (fileName.Length == 0)
-        {
-            textMyMaps.text = TextManager.GetText("My Maps") + " : " + fileName.Length;
-        }
+        textMyMaps.text = TextManager.GetText("My Maps") + " : " + fileName.Length;
 
         // A 5 s delay before the first round starts.
         Invoke("DoNextMap", 5f);

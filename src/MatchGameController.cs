@@ -4,6 +4,7 @@ using UnityEngine.UI;
 using UnitySampleAssets.Vehicles.Car;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 /// <summary>
 /// Runs one race for multiplayer (matchState 0), an editor test drive (1) or solo play (2). It
@@ -486,7 +487,7 @@ public class MatchGameController : MonoBehaviour, MPUpdateListener
         // and leaves every score unchanged.
         string[] messageParts = finalTime.Split('|');
         float senderScore;
-        if (messageParts.Length < 2 || !float.TryParse(messageParts[1], out senderScore))
+        if (messageParts.Length < 2 || !float.TryParse(messageParts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out senderScore))
         {
             return;
         }
@@ -532,7 +533,7 @@ public class MatchGameController : MonoBehaviour, MPUpdateListener
 
         // Unity names instantiated copies "<name>(Clone)", so this finds the piece LoadMap
         // created.
-        startTrackPiecePos = instantiatedTrackPieces.transform.Find("tp" + startTrackPieceUniqueName + "(Clone)").gameObject;
+        startTrackPiecePos = instantiatedTrackPieces.transform.Find("tp" + startTrackPieceUniqueName + "(Clone)")?.gameObject;
 
         if (startTrackPiecePos != null)
         {
@@ -562,7 +563,7 @@ public class MatchGameController : MonoBehaviour, MPUpdateListener
     {
         maxRankText.text = string.Empty + GlobalStaticVariables.exchangeDatas.Count;
 
-        startTrackPiecePos = instantiatedTrackPieces.transform.Find("tp" + startTrackPieceUniqueName + "(Clone)").gameObject;
+        startTrackPiecePos = instantiatedTrackPieces.transform.Find("tp" + startTrackPieceUniqueName + "(Clone)")?.gameObject;
 
         if (startTrackPiecePos != null)
         {
@@ -782,26 +783,26 @@ public class MatchGameController : MonoBehaviour, MPUpdateListener
         string respawn = vehicleRespawn ? "t" : "f";
 
         // Twelve '|'-separated fields: position xyz, Euler angles xyz, velocity xyz, front-left
-        // steer angle, give-up flag, respawn flag. Flags are "t" or "f".
-        string playerCarInfo = playerCar.transform.position.x +
+        // steer angle, give-up flag, respawn flag. Flags are "t" or "f"; numbers are invariant.
+        string playerCarInfo = playerCar.transform.position.x.ToString(CultureInfo.InvariantCulture) +
             "|" +
-            playerCar.transform.position.y +
+            playerCar.transform.position.y.ToString(CultureInfo.InvariantCulture) +
             "|" +
-            playerCar.transform.position.z +
+            playerCar.transform.position.z.ToString(CultureInfo.InvariantCulture) +
             "|" +
-            playerCar.transform.eulerAngles.x +
+            playerCar.transform.eulerAngles.x.ToString(CultureInfo.InvariantCulture) +
             "|" +
-            playerCar.transform.eulerAngles.y +
+            playerCar.transform.eulerAngles.y.ToString(CultureInfo.InvariantCulture) +
             "|" +
-            playerCar.transform.eulerAngles.z +
+            playerCar.transform.eulerAngles.z.ToString(CultureInfo.InvariantCulture) +
             "|" +
-            playerCar.rigidbody.velocity.x +
+            playerCar.rigidbody.velocity.x.ToString(CultureInfo.InvariantCulture) +
             "|" +
-            playerCar.rigidbody.velocity.y +
+            playerCar.rigidbody.velocity.y.ToString(CultureInfo.InvariantCulture) +
             "|" +
-            playerCar.rigidbody.velocity.z +
+            playerCar.rigidbody.velocity.z.ToString(CultureInfo.InvariantCulture) +
             "|" +
-            wheelHubFrontLeft.steerAngle +
+            wheelHubFrontLeft.steerAngle.ToString(CultureInfo.InvariantCulture) +
             "|" +
             givup +
             "|" +
@@ -821,25 +822,25 @@ public class MatchGameController : MonoBehaviour, MPUpdateListener
             string givup = vehicleGiveUp ? "t" : "f";
             string respawn = vehicleRespawn ? "t" : "f";
 
-            string playerCarInfo = playerCar.transform.position.x +
+            string playerCarInfo = playerCar.transform.position.x.ToString(CultureInfo.InvariantCulture) +
                                    "|" +
-                                   playerCar.transform.position.y +
+                                   playerCar.transform.position.y.ToString(CultureInfo.InvariantCulture) +
                                    "|" +
-                                   playerCar.transform.position.z +
+                                   playerCar.transform.position.z.ToString(CultureInfo.InvariantCulture) +
                                    "|" +
-                                   playerCar.transform.eulerAngles.x +
+                                   playerCar.transform.eulerAngles.x.ToString(CultureInfo.InvariantCulture) +
                                    "|" +
-                                   playerCar.transform.eulerAngles.y +
+                                   playerCar.transform.eulerAngles.y.ToString(CultureInfo.InvariantCulture) +
                                    "|" +
-                                   playerCar.transform.eulerAngles.z +
+                                   playerCar.transform.eulerAngles.z.ToString(CultureInfo.InvariantCulture) +
                                    "|" +
-                                   playerCar.rigidbody.velocity.x +
+                                   playerCar.rigidbody.velocity.x.ToString(CultureInfo.InvariantCulture) +
                                    "|" +
-                                   playerCar.rigidbody.velocity.y +
+                                   playerCar.rigidbody.velocity.y.ToString(CultureInfo.InvariantCulture) +
                                    "|" +
-                                   playerCar.rigidbody.velocity.z +
+                                   playerCar.rigidbody.velocity.z.ToString(CultureInfo.InvariantCulture) +
                                     "|" +
-                                   wheelHubFrontLeft.steerAngle +
+                                   wheelHubFrontLeft.steerAngle.ToString(CultureInfo.InvariantCulture) +
                                    "|" +
                                    givup +
                                    "|" +
@@ -1158,7 +1159,7 @@ public class MatchGameController : MonoBehaviour, MPUpdateListener
 
                     // Sends this player's stored time, which is still the sentinel if the player
                     // never finished.
-                    string finalTime = string.Empty + _scores[_myKey];
+                    string finalTime = _scores[_myKey].ToString(CultureInfo.InvariantCulture);
                     MultiplayerController.Instance.SendFinishMessage(finalTime);
 
                     PauseGame();

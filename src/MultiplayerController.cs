@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System.Text;
+using System.Globalization;
 using GooglePlayGames;
 using GooglePlayGames.BasicApi.Multiplayer;
 
@@ -151,7 +152,7 @@ public class MultiplayerController : MonoBehaviour, RealTimeMultiplayerListener 
 
 	public void SendTimeSync(float timer){
 		timeSyncSequence++;
-		SendToAll(false, "T#" + timeSyncSequence + "|" + timer);
+		SendToAll(false, "T#" + timeSyncSequence + "|" + timer.ToString(CultureInfo.InvariantCulture));
 	}
 
 	private void SendToAll(bool reliable, string message){

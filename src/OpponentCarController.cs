@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -30,7 +31,7 @@ public class OpponentCarController : MonoBehaviour{
 		_startRot = transform.rotation;
 		_destinationPos = transform.position;
 		_destinationRot = transform.rotation;
-		
+		Velocity = Vector3.zero;
 		
 		foreach( Vector3 sv in GlobalStaticVariables.opponentVehicleSetPositions){
 			opVehicleSetPositions.Add(sv);
@@ -92,10 +93,10 @@ public class OpponentCarController : MonoBehaviour{
 			// Snapping needs an exact match after rounding, so the set positions must be whole
 			// numbers. For example, (12.4, 0.6, -3.5) rounds to (12, 1, -4).
 			Vector3 roundDestPos = new Vector3(Mathf.Round(_destinationPos.x),Mathf.Round(_destinationPos.y),Mathf.Round(_destinationPos.z));
+			Velocity = Vector3.zero;
 			if(opVehicleSetPositions.Contains(roundDestPos)){
 				_startPos = roundDestPos;
 				_startRot = _destinationRot;
-				Velocity = Vector3.zero;
 				
 				transform.position = roundDestPos;
 				transform.rotation = _destinationRot;
@@ -107,10 +108,11 @@ public class OpponentCarController : MonoBehaviour{
 	}
 	
 	/// <summary>
-	/// Non-finite values are rejected so they never reach the transform.
+	/// Non-finite values are rejected so they never reach the transform. The sender writes
+	/// invariant numbers, whatever either device's locale.
 	/// </summary>
 	private static bool TryParseFloat(string s, out float value) {
-		return float.TryParse(s, out value) && !float.IsNaN(value) && !float.IsInfinity(value);
+		return float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out value) && !float.IsNaN(value) && !float.IsInfinity(value);
 	}
 	
 	public void HideCar(){

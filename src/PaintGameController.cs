@@ -114,6 +114,7 @@ public class PaintGameController : MonoBehaviour, MPInvitationListener {
         screenshotTex.ReadPixels(new Rect(0, 0, width, height), 0 ,0);
         screenshotTex.Apply();
         byte[] png = screenshotTex.EncodeToPNG();
+        Destroy(screenshotTex);
         System.IO.File.WriteAllBytes(Application.persistentDataPath + "/Screenshot.png", png);
 		
 		// Share

@@ -103,13 +103,26 @@ public class RaceTests : GameTest
 	[Fact]
 	public void TimeSync_FollowsFastestClock_IgnoresOutOfOrder()
 	{
-		MatchGameController c = Race("pA|Bob");
+		MatchGameController c = Race("pA|Bob", "pB|Cid");
 		Msg("pA", "T#5|100");
 		Assert.InRange(c.timerDown, 99.9f, 100.1f);
 		Msg("pA", "T#4|50");
 		Assert.InRange(c.timerDown, 99.9f, 100.1f);
 		Msg("pA", "T#6|50");
 		Assert.InRange(c.timerDown, 49.9f, 50.1f);
+		Msg("pB", "T#1|40");
+		Assert.InRange(c.timerDown, 39.9f, 40.1f);
+	}
+
+	[Fact]
+	public void OpponentCar_StoppedAwayFromStart_DoesNotCoast()
+	{
+		Race("pA|Bob");
+		Msg("pA", "U#1|10|0|20|0|0|0|0|0|50|0|f|f");
+		Run("wait 0.5");
+		Msg("pA", "U#2|40.5|0|60.5|0|0|0|0|0|0|0|f|t");
+		Run("wait 1");
+		Near(new Vector3(40.5f, 0, 60.5f), Obj("Opponent0").transform.position, 3f);
 	}
 
 	[Fact]
@@ -123,10 +136,12 @@ public class RaceTests : GameTest
 		Assert.Equal(0, GlobalStaticVariables.trackCheckpointCount);
 	}
 
-	[Fact]
-	public void EditorTestDrive_FreesCarAtOnce_ShowsBanner()
+	[Theory]
+	[InlineData(Map)]
+	[InlineData("m|AAB:0,0,100,0|AAC:0,0,200,0")]
+	public void EditorTestDrive_FreesCarAtOnce_ShowsBanner(string map)
 	{
-		MatchGameController c = Drive("editor");
+		MatchGameController c = Drive("editor", map);
 		Run("wait 0.1");
 		Assert.False(c.playerCar.GetComponent<Rigidbody>().isKinematic);
 		Assert.False(c.playerCar.GetComponent<CarUserControl>().stopCar);
@@ -189,6 +204,19 @@ public class RaceTests : GameTest
 		Run(touches.Split('|', System.StringSplitOptions.RemoveEmptyEntries));
 		Run("wait 0.5");
 		Assert.Equal(value, CrossPlatformInputManager.GetAxis(axis), 3);
+	}
+
+	[Fact]
+	public void Joystick_HorizontalOnly_WritesItsAxis()
+	{
+		MatchGameController c = Drive("editor");
+		c.controlObjects[1].SetActive(false);
+		GameObject layout = new GameObject("HorizontalJoystick", typeof(RectTransform));
+		layout.SetActive(false);
+		Build.Fill(Build.Add<ControlJoystick>("Joystick", layout), layout);
+		layout.SetActive(true);
+		Run("touch Joystick enter 640 200", "touch Joystick drag 740 200", "wait 0.1");
+		Assert.Equal(1f, CrossPlatformInputManager.GetAxis("Horizontal"), 3);
 	}
 
 	[Fact]
