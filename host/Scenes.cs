@@ -264,9 +264,9 @@ public static class Scenes
 
 		if (GlobalStaticVariables.matchState == (int)GlobalStaticVariables.matchStates.multiplayer)
 		{
-			ErCh timeSync = Build.Obj("TimeSync").AddComponent<ErCh>();
-			timeSync.IIllIIIlIlIlI = 1f;
-			timeSync.llIIllllIIIl = c;
+			MatchTimerSync timeSync = Build.Obj("TimeSync").AddComponent<MatchTimerSync>();
+			timeSync.syncInterval = 1f;
+			timeSync.matchGameController = c;
 		}
 
 		Build.Fill(c, canvas);

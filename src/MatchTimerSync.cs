@@ -6,9 +6,9 @@ using System.Globalization;
 /// <summary>
 /// Synchronizes the match timer among the peers of a room.
 /// </summary>
-public class ErCh : MonoBehaviour, MPMessageListener
+public class MatchTimerSync : MonoBehaviour, MPMessageListener
 {
-	public float IIllIIIlIlIlI;
+	public float syncInterval;
 
 	private float nextSyncTime;
 	private Dictionary<string, int> lastSequence;
@@ -23,17 +23,17 @@ public class ErCh : MonoBehaviour, MPMessageListener
 	/// </summary>
 	private float lastAppliedLatency = 24 * 60 * 60 - 0.01f;
 
-	public MatchGameController llIIllllIIIl;
+	public MatchGameController matchGameController;
 
 	// Use this for initialization
 	private void Start () {
 		latencies = new List<float> ();
-		fastestTimer = llIIllllIIIl.timerDown;
+		fastestTimer = matchGameController.timerDown;
 		peerTimers = new Dictionary<string, float> (GlobalStaticVariables.exchangeDatas.Count);
 
         foreach (KeyValuePair<string, string> participant in GlobalStaticVariables.exchangeDatas) {
             string participantId = participant.Key;
-			peerTimers[participantId] = llIIllllIIIl.timerDown;
+			peerTimers[participantId] = matchGameController.timerDown;
 		}
 		
 		lastSequence = new Dictionary<string, int> ();
@@ -43,12 +43,12 @@ public class ErCh : MonoBehaviour, MPMessageListener
 
 	// Update is called once per frame
 	void Update () {
-		// Sends the local timer every IIllIIIlIlIlI seconds and stores it as this peer's own
+		// Sends the local timer every syncInterval seconds and stores it as this peer's own
 		// entry.
 		if (Time.time > this.nextSyncTime) {
-			MultiplayerController.Instance.SendTimeSync (llIIllllIIIl.timerDown);
-			this.peerTimers [this.myParticipantId] = llIIllllIIIl.timerDown;
-			this.nextSyncTime = Time.time + this.IIllIIIlIlIlI;
+			MultiplayerController.Instance.SendTimeSync (matchGameController.timerDown);
+			this.peerTimers [this.myParticipantId] = matchGameController.timerDown;
+			this.nextSyncTime = Time.time + this.syncInterval;
 		}
 	}
 
@@ -91,7 +91,7 @@ public class ErCh : MonoBehaviour, MPMessageListener
 
 			// calculate how much time difference there is between me and the
 			// fastest clock in the room
-			float myElapsed = this.llIIllllIIIl.timerDown;
+			float myElapsed = this.matchGameController.timerDown;
 			// Only a lower timer elsewhere triggers a jump; this clock is never moved up.
 			if (myElapsed > this.fastestTimer) {
 				// add this clock jump to our list that holds the latencies
@@ -106,7 +106,7 @@ public class ErCh : MonoBehaviour, MPMessageListener
 				latencies.Add(jump);
 
 				// skip the clock jump
-				this.llIIllllIIIl.timerDown -= jump;
+				this.matchGameController.timerDown -= jump;
 			}
 
 			// calculate the latency jump corresponding to the observed average
@@ -123,11 +123,11 @@ public class ErCh : MonoBehaviour, MPMessageListener
 
 				// apply it to smooth the transition between a clock diff in latency
 				// and a clock diff in drift
-				float timeRemaining = llIIllllIIIl.timerDown - averageLatency;
+				float timeRemaining = matchGameController.timerDown - averageLatency;
 				
 				// if this is not effectivelly prohibitive, do it
 				if (timeRemaining > fastestTimer && averageLatency < lastAppliedLatency) {
-					llIIllllIIIl.timerDown -= averageLatency;
+					matchGameController.timerDown -= averageLatency;
 					lastAppliedLatency = averageLatency;
 				}
 			} // if latency list isn't empty
