@@ -33,13 +33,13 @@ public class ColorPicker : MonoBehaviour {
 	private int tmpG;
 	private int tmpB;
 	private Color tmpColor;
-	private int tmpSide;
+	private int sideMaterialIndex;
 	private bool pickColor;
 	public float fireRate;
-	private float tmpFireRate;
+	private float startFireRate;
 	private float nextFire;
 	private bool changeRGB;
-	private int tmpDownUp;
+	private int rgbStep;
 	
 	public GameObject toggleButtonImgs1;
 	public GameObject toggleButtonImgs2;
@@ -48,7 +48,7 @@ public class ColorPicker : MonoBehaviour {
 	void Awake() {
 		// Keep the inspector delay so that each new button press starts again at the slow repeat
 		// rate.
-		tmpFireRate = fireRate;
+		startFireRate = fireRate;
 		vehicle = PlayerPrefs.GetString("vehicle");
 		
 		if (vehicle == "car") {
@@ -61,30 +61,30 @@ public class ColorPicker : MonoBehaviour {
 				
 				if (PlayerPrefs.HasKey("CarColorFront")) {
 					strColor = PlayerPrefs.GetString("CarColorFront");
-					string[] spliteColor = strColor.Split(',');
+					string[] splitColor = strColor.Split(',');
 					// int.Parse throws on malformed text, and Convert.ToByte throws outside 0-255.
-					carBody.renderer.materials[2].color = new Color32(Convert.ToByte(int.Parse(spliteColor[0])), Convert.ToByte(int.Parse(spliteColor[1])), Convert.ToByte(int.Parse(spliteColor[2])), 1);
+					carBody.renderer.materials[2].color = new Color32(Convert.ToByte(int.Parse(splitColor[0])), Convert.ToByte(int.Parse(splitColor[1])), Convert.ToByte(int.Parse(splitColor[2])), 1);
 					carBodyReflection.renderer.materials[2].color = carBody.renderer.materials[2].color;
 				}
 				
 				if (PlayerPrefs.HasKey("CarColorMiddle")) {
 					strColor = PlayerPrefs.GetString("CarColorMiddle");
-					string[] spliteColor = strColor.Split(',');
-					carBody.renderer.materials[0].color = new Color32(Convert.ToByte(int.Parse(spliteColor[0])), Convert.ToByte(int.Parse(spliteColor[1])), Convert.ToByte(int.Parse(spliteColor[2])), 1);
+					string[] splitColor = strColor.Split(',');
+					carBody.renderer.materials[0].color = new Color32(Convert.ToByte(int.Parse(splitColor[0])), Convert.ToByte(int.Parse(splitColor[1])), Convert.ToByte(int.Parse(splitColor[2])), 1);
 					carBodyReflection.renderer.materials[0].color = carBody.renderer.materials[0].color;
 				}
 				
 				if (PlayerPrefs.HasKey("CarColorBack")) {
 					strColor = PlayerPrefs.GetString("CarColorBack");
-					string[] spliteColor = strColor.Split(',');
-					carBody.renderer.materials[3].color = new Color32(Convert.ToByte(int.Parse(spliteColor[0])), Convert.ToByte(int.Parse(spliteColor[1])), Convert.ToByte(int.Parse(spliteColor[2])), 1);
+					string[] splitColor = strColor.Split(',');
+					carBody.renderer.materials[3].color = new Color32(Convert.ToByte(int.Parse(splitColor[0])), Convert.ToByte(int.Parse(splitColor[1])), Convert.ToByte(int.Parse(splitColor[2])), 1);
 					carBodyReflection.renderer.materials[3].color = carBody.renderer.materials[3].color;
 				}
 				
 				if (PlayerPrefs.HasKey("CarBackgroundColor")) {
 					strColor = PlayerPrefs.GetString("CarBackgroundColor");
-					string[] spliteColor = strColor.Split(',');
-					Camera.main.backgroundColor = new Color32(Convert.ToByte(int.Parse(spliteColor[0])), Convert.ToByte(int.Parse(spliteColor[1])), Convert.ToByte(int.Parse(spliteColor[2])), 1);
+					string[] splitColor = strColor.Split(',');
+					Camera.main.backgroundColor = new Color32(Convert.ToByte(int.Parse(splitColor[0])), Convert.ToByte(int.Parse(splitColor[1])), Convert.ToByte(int.Parse(splitColor[2])), 1);
 				}
 			}
 		}
@@ -97,7 +97,7 @@ public class ColorPicker : MonoBehaviour {
 		if (Input.GetMouseButtonDown(0)) {			
 			getTouchName = string.Empty;
 						
-			fp = (Vector2)Input.mousePosition;
+			fp = Input.mousePosition;
 			ray = Camera.main.ScreenPointToRay(fp);
 			if (Physics.Raycast(ray, out rayCastHit)) { 
 				// A drag only starts when the press lands on "Quad_Texture". It then keeps
@@ -131,20 +131,20 @@ public class ColorPicker : MonoBehaviour {
 			}
 			if (fireRate <= 0) {
 				fireRate = 0.05f;
-				// tmpDownUp is subtracted, so "down" keeps it positive and lowers the value, and
+				// rgbStep is subtracted, so "down" keeps it positive and lowers the value, and
 				// "up" keeps it negative and raises it.
 				if (whichRGB == "rdown" || whichRGB == "gdown" || whichRGB == "bdown") {
-					tmpDownUp++;
+					rgbStep++;
 				}
 				if (whichRGB == "rup" ||  whichRGB == "gup" || whichRGB == "bup") {
-					tmpDownUp += -1;
+					rgbStep += -1;
 				}
 			}
 			
 			if (whichRGB == "rdown" || whichRGB == "rup") {
 				// Clamping to 0-255 keeps the later Convert.ToByte calls in range.
 				if (tmpR >= 0 && tmpR <= 255) {
-					tmpR -= tmpDownUp;
+					tmpR -= rgbStep;
 					if (tmpR < 0) {
 						tmpR = 0;
 					}
@@ -156,7 +156,7 @@ public class ColorPicker : MonoBehaviour {
 			
 			if (whichRGB == "gdown" || whichRGB == "gup") {
 				if (tmpG >= 0 && tmpG <= 255) {
-					tmpG -= tmpDownUp;
+					tmpG -= rgbStep;
 					if (tmpG < 0) {
 						tmpG = 0;
 					}
@@ -168,7 +168,7 @@ public class ColorPicker : MonoBehaviour {
 			
 			if (whichRGB == "bdown" || whichRGB == "bup") {
 				if (tmpB >= 0 && tmpB <= 255) {
-					tmpB -= tmpDownUp;
+					tmpB -= rgbStep;
 					if (tmpB < 0) {
 						tmpB = 0;
 					}
@@ -186,7 +186,7 @@ public class ColorPicker : MonoBehaviour {
 		if (!pickColor) { return; }
 		
 		if (Input.GetMouseButton(0)) {
-			fp = (Vector2)Input.mousePosition;
+			fp = Input.mousePosition;
 			ray = Camera.main.ScreenPointToRay(fp);
 			if (Physics.Raycast(ray, out rayCastHit)) {
 				if (rayCastHit.transform.name == "Quad_Texture") {
@@ -208,8 +208,8 @@ public class ColorPicker : MonoBehaviour {
 					pixelUV.y *= rend.material.mainTexture.height;
 					
 					if (vehicle == "car" && activeToggle != "Background") {
-						carBody.renderer.materials[tmpSide].color = tex.GetPixel((int)pixelUV.x, (int)pixelUV.y);
-						carBodyReflection.renderer.materials[tmpSide].color = carBody.renderer.materials[tmpSide].color;
+						carBody.renderer.materials[sideMaterialIndex].color = tex.GetPixel((int)pixelUV.x, (int)pixelUV.y);
+						carBodyReflection.renderer.materials[sideMaterialIndex].color = carBody.renderer.materials[sideMaterialIndex].color;
 						RGBValueUpdate();
 					}
 					
@@ -230,13 +230,13 @@ public class ColorPicker : MonoBehaviour {
 		if (SoundManager.instance != null) { SoundManager.instance.Play("click"); }
 		whichRGB = wRGB;
 		if (whichRGB == "rdown" || whichRGB == "gdown" || whichRGB == "bdown") {
-			tmpDownUp = 1;
+			rgbStep = 1;
 		}
 		if (whichRGB == "rup" ||  whichRGB == "gup" || whichRGB == "bup") {
-			tmpDownUp = -1;
+			rgbStep = -1;
 		}
 		
-		fireRate = tmpFireRate;
+		fireRate = startFireRate;
 		changeRGB = true;
 	}
 	
@@ -250,7 +250,7 @@ public class ColorPicker : MonoBehaviour {
 	
 	
 	/// <summary>
-	/// Maps the toggle to a material index. "Background" leaves tmpSide unchanged and paints the
+	/// Maps the toggle to a material index. "Background" leaves sideMaterialIndex unchanged and paints the
 	/// camera instead.
 	/// </summary>
 	public void ActiveToggle(string str) {
@@ -258,13 +258,13 @@ public class ColorPicker : MonoBehaviour {
 		
 		if (vehicle == "car") {
 			if (activeToggle == "Side1") {
-				tmpSide = 2;
+				sideMaterialIndex = 2;
 			} 
 			if (activeToggle == "Side2") {
-				tmpSide = 0;
+				sideMaterialIndex = 0;
 			} 
 			if (activeToggle == "Side3") {
-				tmpSide = 3;
+				sideMaterialIndex = 3;
 			} 
 		}
 			
@@ -277,8 +277,8 @@ public class ColorPicker : MonoBehaviour {
 	
 	public void RGBValueApply() {
 		if (vehicle == "car" && activeToggle != "Background") {
-			carBody.renderer.materials[tmpSide].color = new Color32(Convert.ToByte(tmpR), Convert.ToByte(tmpG), Convert.ToByte(tmpB), 1);
-			carBodyReflection.renderer.materials[tmpSide].color = carBody.renderer.materials[tmpSide].color;
+			carBody.renderer.materials[sideMaterialIndex].color = new Color32(Convert.ToByte(tmpR), Convert.ToByte(tmpG), Convert.ToByte(tmpB), 1);
+			carBodyReflection.renderer.materials[sideMaterialIndex].color = carBody.renderer.materials[sideMaterialIndex].color;
 		}
 		
 		if (activeToggle == "Background") {
@@ -293,9 +293,9 @@ public class ColorPicker : MonoBehaviour {
 	public void RGBValueUpdate() {
 		if (vehicle == "car") {
 			// Casting truncates, so a component of 0.5 reads as 127, not 128.
-			tmpR = (int)(carBody.renderer.materials[tmpSide].color.r*255);
-			tmpG = (int)(carBody.renderer.materials[tmpSide].color.g*255);
-			tmpB = (int)(carBody.renderer.materials[tmpSide].color.b*255);
+			tmpR = (int)(carBody.renderer.materials[sideMaterialIndex].color.r*255);
+			tmpG = (int)(carBody.renderer.materials[sideMaterialIndex].color.g*255);
+			tmpB = (int)(carBody.renderer.materials[sideMaterialIndex].color.b*255);
 		}
 		
 		// The background is checked after the car, so its values win when Background is active.

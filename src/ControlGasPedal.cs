@@ -72,7 +72,7 @@ public class ControlGasPedal : MonoBehaviour, IPointerDownHandler, IPointerUpHan
 		gradientBackgr.SetActive (false);
 		touched = true;
 		pointerID = data.pointerId;
-		gasOnce = true;;	//done at least once on a pedal now
+		gasOnce = true;	//done at least once on a pedal now
 
 		startClick = data.position;
 		// Converts screen pixels to canvas units around the screen centre, the same way the brake

@@ -13,13 +13,13 @@ public class ControlSteer : MonoBehaviour, IPointerDownHandler, IPointerUpHandle
 	private int pointerID;
 	public GameObject steer;	//object image
 	private bool steerOnce;
-	private float verValue;
+	private float steerValue;
 	public string axisName = "Horizontal";			// The name given to the Virtual Axes that the script uses
 	public GameObject leftRightCheckTouched;
 	public GameObject gradientBackgr;	// image gradient darkblue-lightblue for gas-brake
 	public float axisValue;
 	private UnitySampleAssets.CrossPlatformInput.CrossPlatformInputManager.VirtualAxis axis;	// The virtual axes object created and then added to the API
-	float verStep = 3f;
+	float steerStep = 3f;
 	private Vector2 startClick = Vector2.zero;
 	public CanvasScaler canvasScaler;
 	private Vector3 objFirstStartPos;
@@ -101,42 +101,42 @@ public class ControlSteer : MonoBehaviour, IPointerDownHandler, IPointerUpHandle
 			if ( !leftRightCheckTouched.GetComponent<ControlSteer> ().touched && axis.GetValue != 0f) {
 				//turn right
 				if (axisValue == -1f && axis.GetValue < 0f) {
-					verValue = axis.GetValue + verStep * Time.deltaTime;
-					if (verValue > 0f)	//if it reaches zero
-						verValue = 0f;
-					axis.Update (verValue);	//bring it to zero so steer is in middle
+					steerValue = axis.GetValue + steerStep * Time.deltaTime;
+					if (steerValue > 0f)	//if it reaches zero
+						steerValue = 0f;
+					axis.Update (steerValue);	//bring it to zero so steer is in middle
 				}
 				//turn left
 				if (axisValue == 1f && axis.GetValue > 0f) {
-					verValue = axis.GetValue - verStep * Time.deltaTime;
-					if (verValue < 0f)
-						verValue = 0f;
-					axis.Update (verValue);
+					steerValue = axis.GetValue - steerStep * Time.deltaTime;
+					if (steerValue < 0f)
+						steerValue = 0f;
+					axis.Update (steerValue);
 				}
 			}
 		}else if (touched && !pauseTouched) {	//touched && not the other steer is touched as well
 			//turn right
 			if (axisValue == -1f) {
 				if (axis.GetValue > -1f) {
-					verValue = axis.GetValue - verStep * Time.deltaTime;
+					steerValue = axis.GetValue - steerStep * Time.deltaTime;
 				}
-				if (verValue < -1f) {
-					verValue = -1f;
+				if (steerValue < -1f) {
+					steerValue = -1f;
 				}
 			}
 			//turn left
 			if (axisValue == 1f) {
 				if (axis.GetValue < 1f) {
-					verValue = axis.GetValue + verStep * Time.deltaTime;
+					steerValue = axis.GetValue + steerStep * Time.deltaTime;
 				}
-				if (verValue > 1f) {
-					verValue = 1f;
+				if (steerValue > 1f) {
+					steerValue = 1f;
 				}
 			}
 
-			// verValue keeps its last value when the axis is already at the limit, so writing it
+			// steerValue keeps its last value when the axis is already at the limit, so writing it
 			// holds the axis at full lock.
-			axis.Update (verValue);
+			axis.Update (steerValue);
 
 		}
 

@@ -29,7 +29,7 @@ public class Countdown : MonoBehaviour {
 		// second.
 		if(GlobalStaticVariables.matchState == (int) GlobalStaticVariables.matchStates.multiplayerAllAtOnce){
 			GlobalStaticVariables.countdown = false;
-			Invoke("SetCarKinematic", 0.03f);
+			Invoke("ReleaseCar", 0.03f);
 			matchGameController.timerUpReady = true;
 			countdownTimer = 0;
             countdownImages[countdownTimer].SetActive(true);
@@ -72,7 +72,7 @@ public class Countdown : MonoBehaviour {
 		// At zero the race starts: the car is freed a moment later and the race timer begins.
 		if(countdownTimer == 0){
 			GlobalStaticVariables.countdown = false;
-			Invoke("SetCarKinematic", 0.03f);
+			Invoke("ReleaseCar", 0.03f);
 			matchGameController.timerUpReady = true;
 		}
 
@@ -93,7 +93,7 @@ public class Countdown : MonoBehaviour {
 	/// <summary>
 	/// Gives the car physics and control back once the countdown ends.
 	/// </summary>
-	void SetCarKinematic(){
+	void ReleaseCar(){
 		matchGameController.playerCar.GetComponent<Rigidbody>().isKinematic = false;
 		matchGameController.playerCar.GetComponent<UnitySampleAssets.Vehicles.Car.CarUserControl>().stopCar = false;
 	}

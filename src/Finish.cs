@@ -40,9 +40,9 @@ public class Finish : MonoBehaviour
 
 				// The time is sent only when it beats the stored time for this participant.
 				if(finishTime< other.gameObject.GetComponent<CarOnTrigger>().matchGameController._scores[myParticipantId]){
-					string tempString = finishTime.ToString(CultureInfo.InvariantCulture);
-					MultiplayerController.Instance.SendFinishMessage(tempString);
-					other.gameObject.GetComponent<CarOnTrigger>().matchGameController.PlayerFinished(myParticipantId, "|" + tempString);
+					string finishTimeText = finishTime.ToString(CultureInfo.InvariantCulture);
+					MultiplayerController.Instance.SendFinishMessage(finishTimeText);
+					other.gameObject.GetComponent<CarOnTrigger>().matchGameController.PlayerFinished(myParticipantId, "|" + finishTimeText);
 					finishSent = true;
 				}
             }
@@ -57,12 +57,12 @@ public class Finish : MonoBehaviour
 				// Only a better time is written, and the other three fields are kept as they were.
 				if(other.gameObject.GetComponent<CarOnTrigger>().matchGameController.timerUp < highScoreTime){
 					splitResult[0] = string.Empty + other.gameObject.GetComponent<CarOnTrigger>().matchGameController.timerUp;
-					string tempString = string.Empty;
-					tempString += splitResult[0] + "|";
-					tempString += splitResult[1] + "|";
-					tempString += splitResult[2] + "|";
-					tempString += splitResult[3];
-					PlayerPrefs.SetString(GlobalStaticVariables.soloPlayTracksFilenames[GlobalStaticVariables.soloPlayMapSlotIdx], tempString);
+					string savedEntry = string.Empty;
+					savedEntry += splitResult[0] + "|";
+					savedEntry += splitResult[1] + "|";
+					savedEntry += splitResult[2] + "|";
+					savedEntry += splitResult[3];
+					PlayerPrefs.SetString(GlobalStaticVariables.soloPlayTracksFilenames[GlobalStaticVariables.soloPlayMapSlotIdx], savedEntry);
 				}
 			}
 			other.gameObject.GetComponent<CarOnTrigger>().matchGameController.FinishOnTrigger(finishTime);

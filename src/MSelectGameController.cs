@@ -36,7 +36,7 @@ public class MSelectGameController : MonoBehaviour, MPMapSelectListener
     public float maxMapSelectionProcess;
     float timer;
     bool mapSelectionLocalPlayer;
-    List<string> tmpCheckTimeOuts;
+    List<string> timeOutCheckAnswers;
     public Text textSkip;
     public Text textExit;
     /// <summary>
@@ -193,9 +193,9 @@ public class MSelectGameController : MonoBehaviour, MPMapSelectListener
     /// </summary>
     public void MapSelectCheckForTimeOuts(string participantId)
     {
-        if (!tmpCheckTimeOuts.Contains(participantId))
+        if (!timeOutCheckAnswers.Contains(participantId))
         {
-            tmpCheckTimeOuts.Add(participantId);
+            timeOutCheckAnswers.Add(participantId);
             MultiplayerController.Instance.MapSelectTimeOutCheck(participantId);
         }
     }
@@ -203,22 +203,22 @@ public class MSelectGameController : MonoBehaviour, MPMapSelectListener
     void CheckForTimeOuts()
     {
         // Players who did not answer the time out check are removed
-        List<string> tmpCheckTimeOutsExit = new List<string>();
+        List<string> timedOutIds = new List<string>();
 
         foreach (string key in GlobalStaticVariables.exchangeDatas.Keys)
         {
-            if (!tmpCheckTimeOuts.Contains(key))
+            if (!timeOutCheckAnswers.Contains(key))
             {
-                tmpCheckTimeOutsExit.Add(key);
+                timedOutIds.Add(key);
             }
         }
 
-        foreach (string key in tmpCheckTimeOutsExit)
+        foreach (string key in timedOutIds)
         {
             GlobalStaticVariables.exchangeDatas.Remove(key);
         }
 
-        tmpCheckTimeOutsExit.Clear();
+        timedOutIds.Clear();
 
         // Not enough players left in the room
         if (GlobalStaticVariables.exchangeDatas.Count <= 1)
@@ -233,7 +233,7 @@ public class MSelectGameController : MonoBehaviour, MPMapSelectListener
         }
 
         // Cleared last, so the next cycle starts with no answers.
-        tmpCheckTimeOuts.Clear();
+        timeOutCheckAnswers.Clear();
     }
 
     /// <summary>
@@ -290,7 +290,7 @@ public class MSelectGameController : MonoBehaviour, MPMapSelectListener
         timeLeftText.text = string.Empty;
 
         myParticipantId = MultiplayerController.Instance.GetMyParticipantId();
-        tmpCheckTimeOuts = new List<string>();
+        timeOutCheckAnswers = new List<string>();
 
         // Display My Maps
         string[] fileName = Directory.GetFiles(Application.persistentDataPath, "*.trx");
@@ -395,12 +395,12 @@ public class MSelectGameController : MonoBehaviour, MPMapSelectListener
         }
 
         // Do you realy want to quit dialogue box - prefab
-        GameObject noInternetConnection = Instantiate(confirmationBoxPrefab, new Vector3(0f, 0f, 0f), Quaternion.identity) as GameObject;
-        noInternetConnection.GetComponent<ConfirmationBox>().mainText.text = TextManager.GetText("Do you really want to quit?");
-        noInternetConnection.GetComponent<ConfirmationBox>().buttonTextYes.text = TextManager.GetText("Yes");
-        noInternetConnection.GetComponent<ConfirmationBox>().buttonTextNo.text = TextManager.GetText("No");
-        noInternetConnection.GetComponent<ConfirmationBox>().backParentObject = gameObject;
-        noInternetConnection.transform.SetParent(instantiatedCanvasPrefabs.transform, false);
+        GameObject confirmationBox = Instantiate(confirmationBoxPrefab, new Vector3(0f, 0f, 0f), Quaternion.identity) as GameObject;
+        confirmationBox.GetComponent<ConfirmationBox>().mainText.text = TextManager.GetText("Do you really want to quit?");
+        confirmationBox.GetComponent<ConfirmationBox>().buttonTextYes.text = TextManager.GetText("Yes");
+        confirmationBox.GetComponent<ConfirmationBox>().buttonTextNo.text = TextManager.GetText("No");
+        confirmationBox.GetComponent<ConfirmationBox>().backParentObject = gameObject;
+        confirmationBox.transform.SetParent(instantiatedCanvasPrefabs.transform, false);
     }
 
     public void LeftRoomConfirmed()
@@ -414,9 +414,9 @@ public class MSelectGameController : MonoBehaviour, MPMapSelectListener
         GlobalStaticVariables.exchangeDatas.Remove(participantId);
 
         // Drops the leaver's pending answer as well, so they are not counted as present.
-        if (tmpCheckTimeOuts.Count != 0)
+        if (timeOutCheckAnswers.Count != 0)
         {
-            tmpCheckTimeOuts.Remove(participantId);
+            timeOutCheckAnswers.Remove(participantId);
         }
     }
 
@@ -431,12 +431,12 @@ public class MSelectGameController : MonoBehaviour, MPMapSelectListener
                 if (Input.GetKeyDown(KeyCode.Escape))
                 {
                     // Do you realy want to quit dialogue box - prefab
-                    GameObject noInternetConnection = Instantiate(confirmationBoxPrefab, new Vector3(0f, 0f, 0f), Quaternion.identity) as GameObject;
-                    noInternetConnection.GetComponent<ConfirmationBox>().mainText.text = TextManager.GetText("Do you really want to quit?");
-                    noInternetConnection.GetComponent<ConfirmationBox>().buttonTextYes.text = TextManager.GetText("Yes");
-                    noInternetConnection.GetComponent<ConfirmationBox>().buttonTextNo.text = TextManager.GetText("No");
-                    noInternetConnection.GetComponent<ConfirmationBox>().backParentObject = gameObject;
-                    noInternetConnection.transform.SetParent(instantiatedCanvasPrefabs.transform, false);
+                    GameObject confirmationBox = Instantiate(confirmationBoxPrefab, new Vector3(0f, 0f, 0f), Quaternion.identity) as GameObject;
+                    confirmationBox.GetComponent<ConfirmationBox>().mainText.text = TextManager.GetText("Do you really want to quit?");
+                    confirmationBox.GetComponent<ConfirmationBox>().buttonTextYes.text = TextManager.GetText("Yes");
+                    confirmationBox.GetComponent<ConfirmationBox>().buttonTextNo.text = TextManager.GetText("No");
+                    confirmationBox.GetComponent<ConfirmationBox>().backParentObject = gameObject;
+                    confirmationBox.transform.SetParent(instantiatedCanvasPrefabs.transform, false);
                 }
             }
         }

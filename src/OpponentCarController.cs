@@ -31,7 +31,7 @@ public class OpponentCarController : MonoBehaviour{
 		_startRot = transform.rotation;
 		_destinationPos = transform.position;
 		_destinationRot = transform.rotation;
-		Velocity = Vector3.zero;
+		_velocity = Vector3.zero;
 		
 		foreach( Vector3 sv in GlobalStaticVariables.opponentVehicleSetPositions){
 			opVehicleSetPositions.Add(sv);
@@ -93,7 +93,7 @@ public class OpponentCarController : MonoBehaviour{
 			// Snapping needs an exact match after rounding, so the set positions must be whole
 			// numbers. For example, (12.4, 0.6, -3.5) rounds to (12, 1, -4).
 			Vector3 roundDestPos = new Vector3(Mathf.Round(_destinationPos.x),Mathf.Round(_destinationPos.y),Mathf.Round(_destinationPos.z));
-			Velocity = Vector3.zero;
+			_velocity = Vector3.zero;
 			if(opVehicleSetPositions.Contains(roundDestPos)){
 				_startPos = roundDestPos;
 				_startRot = _destinationRot;
@@ -102,7 +102,7 @@ public class OpponentCarController : MonoBehaviour{
 				transform.rotation = _destinationRot;
 			}
 		}else{
-			Velocity = new Vector3(velX, velY, velZ);
+			_velocity = new Vector3(velX, velY, velZ);
 		}
 		wheelSteerAngle = steerAngle;
 	}
@@ -126,7 +126,7 @@ public class OpponentCarController : MonoBehaviour{
 	
 	public float lastUpdateTime { get { return _lastUpdateTime; } }
 	private float _lastUpdateTime = 0.0f;
-	private Vector3 Velocity;
+	private Vector3 _velocity;
     private List<Vector3> opVehicleSetPositions = new List<Vector3>();
 	
 	public bool rendererVisible = false;
@@ -146,18 +146,17 @@ public class OpponentCarController : MonoBehaviour{
 			// rotWheelRimDistance is compared against a squared distance. A value of 2500 means 50
 			// units.
 			if(sqrDist < rotWheelRimDistance){
-				Vector3 speedVec = Velocity;
-				Vector3 localVelocity = transform.InverseTransformDirection(speedVec);
+				Vector3 localVelocity = transform.InverseTransformDirection(_velocity);
 				// The sign of the forward component decides the spin direction, so a reversing car
 				// turns its wheels backwards. Each fixed step adds 3 degrees per unit of speed.
 				if(localVelocity.z > 0){
-					float turnAmount = Velocity.magnitude * 3f;
+					float turnAmount = _velocity.magnitude * 3f;
 					frontWheelLeftXRot.transform.Rotate(turnAmount,0f,0f,Space.Self);
 					frontWheelRightXRot.transform.Rotate(turnAmount,0f,0f,Space.Self);
 					rearWheelLeft.transform.Rotate(turnAmount,0f,0f,Space.Self);
 					rearWheelRight.transform.Rotate(turnAmount,0f,0f,Space.Self);
 				}else{
-					float turnAmount = -(Velocity.magnitude * 3f);
+					float turnAmount = -(_velocity.magnitude * 3f);
 					frontWheelLeftXRot.transform.Rotate(turnAmount,0f,0f,Space.Self);
 					frontWheelRightXRot.transform.Rotate(turnAmount,0f,0f,Space.Self);
 					rearWheelLeft.transform.Rotate(turnAmount,0f,0f,Space.Self);
@@ -182,7 +181,7 @@ public class OpponentCarController : MonoBehaviour{
 		}else{
 			// Once the interval has passed without a new update, the car keeps moving on its last
 			// reported velocity.
-			transform.position = transform.position + Velocity * Time.deltaTime;
+			transform.position = transform.position + _velocity * Time.deltaTime;
 		}
 	}
 }

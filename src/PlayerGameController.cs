@@ -50,20 +50,20 @@ public class PlayerGameController : MonoBehaviour, MPInvitationListener {
 			
 			if (PlayerPrefs.HasKey("CarColorFront")) {
 				strColor = PlayerPrefs.GetString("CarColorFront");
-				string[] spliteColor = strColor.Split(',');
-				carBody.renderer.materials[2].color = new Color32(Convert.ToByte(int.Parse(spliteColor[0])), Convert.ToByte(int.Parse(spliteColor[1])), Convert.ToByte(int.Parse(spliteColor[2])), 1);
+				string[] splitColor = strColor.Split(',');
+				carBody.renderer.materials[2].color = new Color32(Convert.ToByte(int.Parse(splitColor[0])), Convert.ToByte(int.Parse(splitColor[1])), Convert.ToByte(int.Parse(splitColor[2])), 1);
 			}
 			
 			if (PlayerPrefs.HasKey("CarColorMiddle")) {
 				strColor = PlayerPrefs.GetString("CarColorMiddle");
-				string[] spliteColor = strColor.Split(',');
-				carBody.renderer.materials[0].color = new Color32(Convert.ToByte(int.Parse(spliteColor[0])), Convert.ToByte(int.Parse(spliteColor[1])), Convert.ToByte(int.Parse(spliteColor[2])), 1);
+				string[] splitColor = strColor.Split(',');
+				carBody.renderer.materials[0].color = new Color32(Convert.ToByte(int.Parse(splitColor[0])), Convert.ToByte(int.Parse(splitColor[1])), Convert.ToByte(int.Parse(splitColor[2])), 1);
 			}
 			
 			if (PlayerPrefs.HasKey("CarColorBack")) {
 				strColor = PlayerPrefs.GetString("CarColorBack");
-				string[] spliteColor = strColor.Split(',');
-				carBody.renderer.materials[3].color = new Color32(Convert.ToByte(int.Parse(spliteColor[0])), Convert.ToByte(int.Parse(spliteColor[1])), Convert.ToByte(int.Parse(spliteColor[2])), 1);
+				string[] splitColor = strColor.Split(',');
+				carBody.renderer.materials[3].color = new Color32(Convert.ToByte(int.Parse(splitColor[0])), Convert.ToByte(int.Parse(splitColor[1])), Convert.ToByte(int.Parse(splitColor[2])), 1);
 			}
 		}
 	}
