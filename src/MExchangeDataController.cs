@@ -40,9 +40,9 @@ public class MExchangeDataController : MonoBehaviour, MPExchangeDataListener {
 	void Start () {
 		exchangeDataReceived = new Dictionary<string, string>();
 		
-		// Only match state 0 registers the listener and sends data. In any other state this scene
+		// Only the multiplayer match state registers the listener and sends data. In any other state this scene
 		// sends nothing.
-		if(GlobalStaticVariables.matchState == 0){
+		if(GlobalStaticVariables.matchState == (int)GlobalStaticVariables.matchStates.multiplayer){
 			MultiplayerController.Instance.exchangeDataListener = this;
 			
 			vehicleType = PlayerPrefs.GetString("vehicle");
@@ -96,11 +96,11 @@ public class MExchangeDataController : MonoBehaviour, MPExchangeDataListener {
 		// 13 s after Start.
 		exchangeDataCounter++;
 		if(exchangeDataCounter < maxSendExchangeDataCount){
-			List<GooglePlayGames.BasicApi.Multiplayer.Participant> all_players= MultiplayerController.Instance.GetAllPlayers();
+			List<GooglePlayGames.BasicApi.Multiplayer.Participant> allPlayers= MultiplayerController.Instance.GetAllPlayers();
 			
 			int counter = 0;
-			for(int i = 0; i < all_players.Count; i++){
-				string participantId = all_players[i].ParticipantId;
+			for(int i = 0; i < allPlayers.Count; i++){
+				string participantId = allPlayers[i].ParticipantId;
 				
 				if(exchangeDataReceived.ContainsKey(participantId)){
 					counter++;
@@ -108,7 +108,7 @@ public class MExchangeDataController : MonoBehaviour, MPExchangeDataListener {
 			}
 			
 			// Moves on only when every participant returned by GetAllPlayers has an entry.
-			if(counter == all_players.Count){
+			if(counter == allPlayers.Count){
 				LoadNextScene();
 			}else{
 				SendMyExchangeData();
@@ -124,10 +124,10 @@ public class MExchangeDataController : MonoBehaviour, MPExchangeDataListener {
 	public void ExchangeDataOpponents(string opponentExchangeData){
 		// Field 0 is the sender's participant id in data built by Start. Only the first copy per
 		// id is stored and echoed, so repeated resends do not cause endless echoes.
-		string fuckingbug = opponentExchangeData.Split('|')[0]; 
+		string senderId = opponentExchangeData.Split('|')[0]; 
 		
-		if(!exchangeDataReceived.ContainsKey(fuckingbug)){
-			exchangeDataReceived.Add(fuckingbug,opponentExchangeData);
+		if(!exchangeDataReceived.ContainsKey(senderId)){
+			exchangeDataReceived.Add(senderId,opponentExchangeData);
 			SendExchangeDataBack(opponentExchangeData);
 		}
 
@@ -170,7 +170,7 @@ public class MExchangeDataController : MonoBehaviour, MPExchangeDataListener {
 	}
 	
 	private void OpenURL(){
-		Application.OpenURL("market://details?id=com.ixmelix.trackrush");
+		Application.OpenURL(Ids.APP_STORE_LINK);
 	}
 	
 	private void LoadNextScene(){
@@ -178,10 +178,10 @@ public class MExchangeDataController : MonoBehaviour, MPExchangeDataListener {
 		// Our own entry must exist here. Its last field is read as the version number.
 		string[] participantSplit = exchangeDataReceived[myParticipantId].Split("|"[0]);
 
-		int myId = participantSplit.Length -1;
+		int versionIndex = participantSplit.Length -1;
 		
 		// int.Parse throws unless our own last field is an integer.
-		float myVersion = int.Parse( exchangeDataReceived[myParticipantId].Split('|')[myId]);
+		float myVersion = int.Parse( exchangeDataReceived[myParticipantId].Split('|')[versionIndex]);
 		
 		List<int> versions = new List<int>();
 		

@@ -244,7 +244,7 @@ public class MatchGameController : MonoBehaviour, MPUpdateListener
 
         switch (GlobalStaticVariables.matchState)
         {
-            case 0: // Multiplayer
+            case (int)GlobalStaticVariables.matchStates.multiplayer:
 
                 // Load the multiplayer map
                 LoadMap();
@@ -259,7 +259,7 @@ public class MatchGameController : MonoBehaviour, MPUpdateListener
                 timerDownStart = true;
 
                 break;
-            case 1: // Try map offline, from editor
+            case (int)GlobalStaticVariables.matchStates.multiplayerAllAtOnce: // Try map offline, from editor
 
                 AdManager.Instance.bannerView.Hide();
                 // Starts at once and repeats every timerChangeAdFormat seconds.
@@ -279,7 +279,7 @@ public class MatchGameController : MonoBehaviour, MPUpdateListener
                 SetupOfflineGame();
 
                 break;
-            case 2: // Solo Play
+            case (int)GlobalStaticVariables.matchStates.soloPlay:
 
                 // Activate/deactivate information objects
                 buttonPause.SetActive(false);
@@ -310,16 +310,16 @@ public class MatchGameController : MonoBehaviour, MPUpdateListener
         string master = "f7uXhhN1WjfY70CQMg7IKDY5a00IgTvuVjOIiuX8I7D5Admk9PXcywEsgoUxo7Qc8IhpPkuCer5JH5PQWC0HbHaw4ncuPVs3SkRmuxI1t1HLKa9V1xIaib2gkGHg48UDRQ6i8ScHRaGHX5YSkhcyLcCLNvow9denuNHrU9h5FkxWXMaKIELa";
         // Automatically assign a player as the master participant
         List<Participant> participants = MultiplayerController.Instance.GetAllPlayers();
-        string master_id = string.Empty;
+        string masterId = string.Empty;
         for (int pi = 0; pi < participants.Count; ++pi)
         {
             if (GlobalStaticVariables.exchangeDatas.ContainsKey(participants[pi].ParticipantId))
             {
-                master_id = participants[pi].ParticipantId;
+                masterId = participants[pi].ParticipantId;
                 break;
             }
         }
-        if(_myKey == master_id) {
+        if(_myKey == masterId) {
             TimeSync();
         }
     }
@@ -334,7 +334,7 @@ public class MatchGameController : MonoBehaviour, MPUpdateListener
         string map = string.Empty;
 
         // Multiplayer view
-        if (GlobalStaticVariables.matchState == 0)
+        if (GlobalStaticVariables.matchState == (int)GlobalStaticVariables.matchStates.multiplayer)
         {
             for (int mnm = 0; mnm < GlobalStaticVariables.multiplayerNextMap.Count; mnm++)
             {
@@ -343,13 +343,13 @@ public class MatchGameController : MonoBehaviour, MPUpdateListener
         }
 
         // Try map view
-        if (GlobalStaticVariables.matchState == 1)
+        if (GlobalStaticVariables.matchState == (int)GlobalStaticVariables.matchStates.multiplayerAllAtOnce)
         {
             map = GlobalStaticVariables.mapCache;
         }
         
         // Solo Play view
-        if(GlobalStaticVariables.matchState == 2)
+        if(GlobalStaticVariables.matchState == (int)GlobalStaticVariables.matchStates.soloPlay)
         {
             map = GlobalStaticVariables.mapCache;
         }
@@ -645,7 +645,7 @@ public class MatchGameController : MonoBehaviour, MPUpdateListener
         // Colors from the message split them
         string[] mesPiece = colors.Split ("|" [0]);
 
-        // Color the back door of the car
+        // Color the front part of the car
         for (int i = 11; i < 21; i++) {
             for (int j = 0; j < 10; j++) {
                 opponentCarsTextures[idx].SetPixel (j, i, new Color32 (ColorComponent (mesPiece, 2), ColorComponent (mesPiece, 3), ColorComponent (mesPiece, 4), 1));
@@ -660,7 +660,7 @@ public class MatchGameController : MonoBehaviour, MPUpdateListener
         }
         opponentCarsLowDisplay[idx].renderer.material.color = new Color32 (ColorComponent (mesPiece, 5), ColorComponent (mesPiece, 6), ColorComponent (mesPiece, 7), 1);
 
-        // Color the front part of the car
+        // Color the back part of the car
         for (int i = 0; i < 10; i++) {
             for (int j = 0; j < 10; j++) {
                 opponentCarsTextures[idx].SetPixel (j, i, new Color32 (ColorComponent (mesPiece, 8), ColorComponent (mesPiece, 9), ColorComponent (mesPiece, 10), 1));
@@ -779,7 +779,7 @@ public class MatchGameController : MonoBehaviour, MPUpdateListener
 
     void SendCarPosRot()
     {
-        string givup = vehicleGiveUp ? "t" : "f";
+        string giveUp = vehicleGiveUp ? "t" : "f";
         string respawn = vehicleRespawn ? "t" : "f";
 
         // Twelve '|'-separated fields: position xyz, Euler angles xyz, velocity xyz, front-left
@@ -804,7 +804,7 @@ public class MatchGameController : MonoBehaviour, MPUpdateListener
             "|" +
             wheelHubFrontLeft.steerAngle.ToString(CultureInfo.InvariantCulture) +
             "|" +
-            givup +
+            giveUp +
             "|" +
             respawn;
 
@@ -819,7 +819,7 @@ public class MatchGameController : MonoBehaviour, MPUpdateListener
 
         // broadcast my status to others
         if (Time.time > _nextBroadcastTime) {
-            string givup = vehicleGiveUp ? "t" : "f";
+            string giveUp = vehicleGiveUp ? "t" : "f";
             string respawn = vehicleRespawn ? "t" : "f";
 
             string playerCarInfo = playerCar.transform.position.x.ToString(CultureInfo.InvariantCulture) +
@@ -842,7 +842,7 @@ public class MatchGameController : MonoBehaviour, MPUpdateListener
                                     "|" +
                                    wheelHubFrontLeft.steerAngle.ToString(CultureInfo.InvariantCulture) +
                                    "|" +
-                                   givup +
+                                   giveUp +
                                    "|" +
                                    respawn;
 
@@ -879,7 +879,7 @@ public class MatchGameController : MonoBehaviour, MPUpdateListener
         moveCameraBackwardsOnFinish = true;
         cameraBackwardsTimer = 0f;
 
-        if (GlobalStaticVariables.matchState == 0)
+        if (GlobalStaticVariables.matchState == (int)GlobalStaticVariables.matchStates.multiplayer)
         {
             // Rank of the finish time among the scores
             int rank = 0;
@@ -940,7 +940,7 @@ public class MatchGameController : MonoBehaviour, MPUpdateListener
     {
         playerCar.GetComponent<CarUserControl>().stopCar = true;
 
-        if (GlobalStaticVariables.matchState == 0)
+        if (GlobalStaticVariables.matchState == (int)GlobalStaticVariables.matchStates.multiplayer)
         {
             vehicleGiveUp = true;
             // Sends at once instead of waiting for the next broadcast. The flag stays set until
@@ -1028,7 +1028,7 @@ public class MatchGameController : MonoBehaviour, MPUpdateListener
         // With no checkpoint passed yet, a respawn is the same as going back to the start.
         if (checkpointCount > 0)
         {
-            if (GlobalStaticVariables.matchState == 0)
+            if (GlobalStaticVariables.matchState == (int)GlobalStaticVariables.matchStates.multiplayer)
             {
                 vehicleRespawn = true;
                 SendCarPosRot();
@@ -1060,7 +1060,7 @@ public class MatchGameController : MonoBehaviour, MPUpdateListener
 
             // Releases the car and its controls after 0.03 s. A respawn needs no countdown, unlike
             // a restart.
-            Invoke("SetCarKinematic", 0.03f);
+            Invoke("ReleaseCar", 0.03f);
         }
         else
         {
@@ -1068,7 +1068,7 @@ public class MatchGameController : MonoBehaviour, MPUpdateListener
         }
     }
 
-    private void SetCarKinematic()
+    private void ReleaseCar()
     {
         playerCar.rigidbody.isKinematic = false;
         playerCar.GetComponent<CarUserControl>().stopCar = false;
@@ -1082,27 +1082,27 @@ public class MatchGameController : MonoBehaviour, MPUpdateListener
             if (Input.GetKeyDown(KeyCode.Escape) && !androidOSBackButtonClicked)
             {
                 // the android back button was pressed
-                if (GlobalStaticVariables.matchState == 0)
+                if (GlobalStaticVariables.matchState == (int)GlobalStaticVariables.matchStates.multiplayer)
                 {
                     // Create a prefab of menu confirmation
                     GameObject confirmationBoxPrefabInstance = Instantiate(confirmationBoxPrefab, new Vector3(0f, 0f, 0f), Quaternion.identity) as GameObject;
-                    ConfirmationBox confiBox = confirmationBoxPrefabInstance.GetComponent<ConfirmationBox>();
-                    confiBox.mainText.text = TextManager.GetText("Do you really want to quit?");
-                    confiBox.buttonTextYes.text = TextManager.GetText("Yes");
-                    confiBox.buttonTextNo.text = TextManager.GetText("No");
-                    confiBox.backParentObject = gameObject;
+                    ConfirmationBox confirmationBox = confirmationBoxPrefabInstance.GetComponent<ConfirmationBox>();
+                    confirmationBox.mainText.text = TextManager.GetText("Do you really want to quit?");
+                    confirmationBox.buttonTextYes.text = TextManager.GetText("Yes");
+                    confirmationBox.buttonTextNo.text = TextManager.GetText("No");
+                    confirmationBox.backParentObject = gameObject;
                     confirmationBoxPrefabInstance.transform.SetParent(instantiatedCanvasPrefabs.transform, false);
                     // Blocks a second confirmation box until ConfirmationBox answers "no".
                     androidOSBackButtonClicked = true;
                 }
 
-                if (GlobalStaticVariables.matchState == 1)
+                if (GlobalStaticVariables.matchState == (int)GlobalStaticVariables.matchStates.multiplayerAllAtOnce)
                 {
                     Application.LoadLevel("Editor");
                     return;
                 }
 
-                if (GlobalStaticVariables.matchState == 2)
+                if (GlobalStaticVariables.matchState == (int)GlobalStaticVariables.matchStates.soloPlay)
                 {
                     Application.LoadLevel("Home");
                     return;
@@ -1111,7 +1111,7 @@ public class MatchGameController : MonoBehaviour, MPUpdateListener
         }
 
         // Do multiplayer player update
-        if (GlobalStaticVariables.matchState == 0)
+        if (GlobalStaticVariables.matchState == (int)GlobalStaticVariables.matchStates.multiplayer)
         {
             DoMultiplayerUpdate();
         }
@@ -1286,7 +1286,7 @@ public class MatchGameController : MonoBehaviour, MPUpdateListener
 
     void OnApplicationPause(bool pauseStatus)
     {
-        if (pauseStatus && GlobalStaticVariables.matchState == 0)
+        if (pauseStatus && GlobalStaticVariables.matchState == (int)GlobalStaticVariables.matchStates.multiplayer)
         {
             // The listener is cleared before leaving, so no further updates reach this controller
             // during teardown.

@@ -25,7 +25,6 @@ public class PaintGameController : MonoBehaviour, MPInvitationListener {
 		Application.targetFrameRate = 60;
 		AdManager.Instance.bannerView.Hide();
 		
-		// This must name the same file that Share writes.
 		path = Application.persistentDataPath + "/Screenshot.png";
 		chooserText = "Share";
 	}
@@ -105,17 +104,17 @@ public class PaintGameController : MonoBehaviour, MPInvitationListener {
 		yield return new WaitForEndOfFrame();
 		
 		subjectText = "Track Rush";
-		extraText = "#TrackRush : https://play.google.com/store/apps/details?id=com.ixmelix.trackrush ";
-		float width  = Screen.width;
-		float height = Screen.height;
+		extraText = Ids.SHARE_TEXT;
+		int width  = Screen.width;
+		int height = Screen.height;
 		
 		// RGB24 leaves out alpha in the PNG.
-		Texture2D screenshotTex = new Texture2D((int)width, (int)height, TextureFormat.RGB24, false);
+		Texture2D screenshotTex = new Texture2D(width, height, TextureFormat.RGB24, false);
         screenshotTex.ReadPixels(new Rect(0, 0, width, height), 0 ,0);
         screenshotTex.Apply();
         byte[] png = screenshotTex.EncodeToPNG();
         Destroy(screenshotTex);
-        System.IO.File.WriteAllBytes(Application.persistentDataPath + "/Screenshot.png", png);
+        System.IO.File.WriteAllBytes(path, png);
 		
 		// Share
 		AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
@@ -144,7 +143,7 @@ public class PaintGameController : MonoBehaviour, MPInvitationListener {
 	
 	
 	public void ButtonQuery() {
-		Application.OpenURL("http://www.youtube.com/ixmelix/videos");
+		Application.OpenURL(Ids.IXMELIX_YOUTUBE);
 	}
 	
 	public void CheckInterstitialTimeOK(){
