@@ -93,7 +93,7 @@ public class ControlTouchPadHor : MonoBehaviour, IPointerDownHandler, IPointerUp
 			direction.x = (direction.x / padHor.GetComponent<Image>().rectTransform.sizeDelta.x) ;
 			direction.y = (direction.y / padHor.GetComponent<Image>().rectTransform.sizeDelta.y);
 
-			// The same mapping as the joystick with a top-left pivot; the rect centre gives 0, and
+			// The same mapping as the joystick: the point where the finger came down gives 0, and
 			// the vertical part only feeds the magnitude clamp.
 			inputVector = new Vector3(direction.x * 2 + 1, direction.y * 2 - 1, 0);
 			// Normalising the 2D vector means a vertical offset also shrinks the horizontal value.
@@ -112,7 +112,7 @@ public class ControlTouchPadHor : MonoBehaviour, IPointerDownHandler, IPointerUp
 		startClickHor = data.position;
 		// Shifts by half the size, right and down, so the pad centre lands under the finger.
 		padHor.GetComponent<RectTransform> ().localPosition = new Vector2((startClickHor.x - Screen.width/2) * canvasScaler.referenceResolution.x / Screen.width + padHor.GetComponent<Image>().rectTransform.sizeDelta.x/2, (startClickHor.y - Screen.height/2) * canvasScaler.referenceResolution.y / Screen.height - padHor.GetComponent<Image>().rectTransform.sizeDelta.y/2);
-		padHor.SetActive (true);;
+		padHor.SetActive (true);
 	}
 
 	/// <summary>

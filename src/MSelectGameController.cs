@@ -326,10 +326,10 @@ public class MSelectGameController : MonoBehaviour, MPMapSelectListener
         Invoke("DoNextMap", 5f);
     }
 
-    void MapSelect(int slotNum, string mapName, string tempFileName)
+    void MapSelect(int slotNum, string mapName, string mapFileName)
     {
         GameObject mapSelect = Instantiate(mapSelectPrefab, new Vector3(mapSelectParent.transform.position.x, mapSelectParent.transform.position.y, mapSelectParent.transform.position.z), Quaternion.identity) as GameObject;
-        mapSelect.GetComponent<MSelectPrefabController>().fileName = tempFileName;
+        mapSelect.GetComponent<MSelectPrefabController>().fileName = mapFileName;
 
         mapSelect.GetComponent<MSelectPrefabController>().mapSlot = slotNum;
         mapSelect.GetComponent<MSelectPrefabController>().mapName.text = mapName;
