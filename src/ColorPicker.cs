@@ -250,8 +250,8 @@ public class ColorPicker : MonoBehaviour {
 	
 	
 	/// <summary>
-	/// Maps the toggle to a material index. "Background" leaves sideMaterialIndex unchanged and paints the
-	/// camera instead.
+	/// Maps the toggle to a material index. "Background" leaves sideMaterialIndex unchanged and
+	/// paints the camera instead.
 	/// </summary>
 	public void ActiveToggle(string str) {
 		activeToggle = str;

@@ -40,8 +40,8 @@ public class MExchangeDataController : MonoBehaviour, MPExchangeDataListener {
 	void Start () {
 		exchangeDataReceived = new Dictionary<string, string>();
 		
-		// Only the multiplayer match state registers the listener and sends data. In any other state this scene
-		// sends nothing.
+		// Only the multiplayer match state registers the listener and sends data. In any other
+		// state this scene sends nothing.
 		if(GlobalStaticVariables.matchState == (int)GlobalStaticVariables.matchStates.multiplayer){
 			MultiplayerController.Instance.exchangeDataListener = this;
 			
